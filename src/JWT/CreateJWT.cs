@@ -1,0 +1,103 @@
+using Microsoft.IdentityModel.Tokens;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Text;
+using fentera.models;
+
+namespace fentera.JWT
+{
+    /// <summary>
+    /// Builds signed JWTs for the app. Both tokens use issuer and audience "FenteRa", so a
+    /// validator checking one pair accepts either kind of token.
+    /// </summary>
+    public class CreateJWT
+    {
+
+        /// <summary>
+        /// Access token carrying the userType and userId claims, valid from now for one calendar
+        /// month (e.g. issued 31 Jan, it expires 28 or 29 Feb).
+        /// </summary>
+        public static string CreateAccessToken(string userId, string userType)
+        {
+            var issuedAt = DateTime.UtcNow;
+            var expires = DateTime.UtcNow.AddMonths(1);
+
+
+            var tokenHandler = new JwtSecurityTokenHandler();
+
+            // Create JWToken
+            var claimsIdentity = new ClaimsIdentity(new List<Claim>
+            {
+                new Claim("userType", userType),
+                new Claim("userId", userId)
+            });
+
+
+            DateTime now = DateTime.UtcNow;
+            // The signing key is read from appSettings "secretAccess"; validation has to use the
+            // same bytes or every token is rejected.
+            string secretKey = ConfigurationManager.AppSettings["secretAccess"];
+
+            // Encoding.Default depends on the machine's code page, so non-ASCII key characters can
+            // give different key bytes on another server.
+            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
+            // issuedAt is passed as null, so the token carries nbf and exp but no iat claim.
+            var token = (JwtSecurityToken)tokenHandler.CreateJwtSecurityToken(
+                issuer: "FenteRa",
+                audience: "FenteRa",
+                subject: claimsIdentity,
+                notBefore: issuedAt,
+                expires: expires,
+                signingCredentials: signingCredentials,
+                issuedAt: null
+                );
+
+            var tokenString = tokenHandler.WriteToken(token);
+            return tokenString;
+
+        }
+
+
+        /// <summary>
+        /// Refresh token carrying only userId, signed with a key the caller supplies, and with the
+        /// same one-month lifetime as the access token.
+        /// </summary>
+        public static string CreateRefreshToken(string userId, string secretKey)
+        {
+
+            var issuedAt = DateTime.UtcNow;
+            var expires = DateTime.UtcNow.AddMonths(1);
+
+
+            var tokenHandler = new JwtSecurityTokenHandler();
+
+            // Create JWToken
+            var claimsIdentity = new ClaimsIdentity(new List<Claim>
+            {
+                new Claim("userId", userId)
+            });
+
+
+            DateTime now = DateTime.UtcNow;
+
+            // Uses the same algorithm and encoding as the access token; only the key source
+            // differs.
+            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
+            var token = (JwtSecurityToken)tokenHandler.CreateJwtSecurityToken(
+                issuer: "FenteRa",
+                audience: "FenteRa",
+                subject: claimsIdentity,
+                notBefore: issuedAt,
+                expires: expires,
+                signingCredentials: signingCredentials,
+                issuedAt: null
+                );
+
+            var tokenString = tokenHandler.WriteToken(token);
+            return tokenString;
+        }
+    }
+}

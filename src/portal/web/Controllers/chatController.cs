@@ -1,0 +1,214 @@
+using PubnubApi;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Web.Mvc;
+using WISEObjetos;
+using fentera.entity;
+using fentera.Repositories.Login;
+using fentera.viewmodels;
+using Microsoft.ApplicationInsights;
+
+
+namespace fentera.portal.web.Controllers
+{
+    public class chatController : BaseController
+    {
+        TelemetryClient telemetry;
+
+        private static Pubnub pubnub { get; set; }
+
+        private string PublishKey = ConfigurationManager.AppSettings["publishKey"];
+        private string SubscribeKey = ConfigurationManager.AppSettings["subscribeKey"];
+        private string SecretKey = ConfigurationManager.AppSettings["secretKey"];
+
+        private PNConfiguration pnConfiguration = new PNConfiguration();
+
+        private List<Dictionary<string, string>> messageList = new List<Dictionary<string, string>>();
+
+        public chatController()
+        {
+            pnConfiguration.PublishKey = PublishKey;
+            pnConfiguration.SubscribeKey = SubscribeKey;
+            pnConfiguration.SecretKey = SecretKey;
+            pnConfiguration.LogVerbosity = PNLogVerbosity.BODY;
+
+            telemetry = new TelemetryClient();
+        }
+        [HttpPost]
+        public PartialViewResult chat_channel_listar()
+        {
+            ModelState.Clear();
+            List<chatChannelList> lista = new List<chatChannelList>();
+            try
+            {
+                ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_listarpartial", null);
+
+                lista = WISEObjetos.chat.listar_professor_chatChannel(Convert.ToInt64(seg_sessao.CD_LOGIN), seg_sessao.ID_DOMINIO ?? 0);
+            }
+            catch (Exception ex)
+            {
+                telemetry.TrackException(ex);
+            }
+
+            return PartialView(lista);
+        }
+
+        [HttpGet]
+        public async Task<ActionResult> ChatHistory(string channelName, long receptorId, bool isGroup)
+        {
+            PNHistoryResult response = new PNHistoryResult();
+            try
+            {
+                ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "ChatHistory", null);
+
+                if (string.IsNullOrEmpty(channelName))
+                {
+                    fentera.viewmodels.chatChannelReq model = new viewmodels.chatChannelReq();
+                    model.idReceptor = receptorId;
+                    model.isGroup = isGroup;
+                    channelName = await criar_chat_channel(model, seg_sessao.CD_LOGIN);
+                }
+                ViewBag.ChannelName = channelName;
+                ViewBag.LoginId = seg_sessao.CD_LOGIN;
+                ViewBag.isGroup = isGroup;
+                pnConfiguration.Uuid = seg_sessao.CD_LOGIN;
+
+                pubnub = new Pubnub(pnConfiguration);
+
+
+                response = (await pubnub.History()
+                                .Channel(channelName)
+                                .Count(100)
+                                .ExecuteAsync()).Result;
+            }
+            catch (Exception ex)
+            {
+                telemetry.TrackException(ex);
+            }
+
+            return PartialView("_ChatHistoryPartial", response);
+        }
+
+        [HttpPost]
+        public async Task<ActionResult> sendMessage(messageDetail model)
+        {
+            PNHistoryResult response = new PNHistoryResult();
+
+            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_sendMessage", null);
+
+            if (Convert.ToString(model.LOGIN_ID) != seg_sessao.CD_LOGIN)
+            {
+                return Json(JsonRequestBehavior.AllowGet);
+            }
+
+            pnConfiguration.Uuid = seg_sessao.CD_LOGIN;
+
+            if (!string.IsNullOrEmpty(model.MESSAGE.Trim()))
+            {
+                this.publishMessage(model);
+            }
+
+            atualizarLastMsg lastmsgmodel = new atualizarLastMsg();
+
+            lastmsgmodel.CHANNEL_NOME = model.CHANNEL_NAME;
+            lastmsgmodel.MESSAGE = model.MESSAGE;
+
+            WISEObjetos.chat.atualizar_last_message(lastmsgmodel);
+            return Json(JsonRequestBehavior.AllowGet);
+        }
+
+        public void publishMessage(messageDetail _model)
+        {
+
+            long timetoken = (long)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds;
+
+            Dictionary<string, string> message = new Dictionary<string, string>();
+
+            message.Add("message", _model.MESSAGE);
+            message.Add("senderId", Convert.ToString(_model.LOGIN_ID));
+            message.Add("senderName", Convert.ToString(_model.SENDER_NOME != null ? _model.SENDER_NOME : ""));
+            message.Add("time", Convert.ToString(timetoken));
+            message.Add("userType", Convert.ToString(_model.ID_DOMINIO));
+            message.Add("mediaType", "1");
+
+            pnConfiguration.Uuid = Convert.ToString(_model.LOGIN_ID);
+            pubnub = new Pubnub(pnConfiguration);
+            pubnub.Subscribe<string>()
+                .Channels(new string[]{
+                _model.CHANNEL_NAME
+                }).Execute();
+
+            SubscribeCallbackExt listenerSubscribeCallack = new SubscribeCallbackExt(
+            delegate (PubnubApi.Pubnub pubnubObj, PNMessageResult<Object> messageResult)
+            {
+                if (messageResult != null)
+                {
+                    // Handle new message stored in messageResult.Message
+                    string jsonString = messageResult.Message.ToString();
+                    Dictionary<string, string> deserializeJSON = pubnub.JsonPluggableLibrary.DeserializeToObject<Dictionary<string, string>>(jsonString);
+                    messageList.Add(deserializeJSON);
+                }
+            },
+            delegate (PubnubApi.Pubnub pubnubObj, PNPresenceEventResult presencResult)
+            {
+            },
+            delegate (PubnubApi.Pubnub pubnubObj, PNStatus statusResult)
+            {
+                if (statusResult.Category == PNStatusCategory.PNConnectedCategory)
+                {
+                    // Publish returned from OnConnected event
+                    pubnub.Publish()
+                     .Channel(_model.CHANNEL_NAME)
+                    .Message(message)
+                    .Execute(new PNPublishResultExt((publishResult, publishStatus) =>
+                    {
+                    }));
+                }
+            });
+            pubnub.AddListener(listenerSubscribeCallack);
+        }
+
+        [HttpPost]
+        public async Task<ActionResult> deleteMessage(messageDetail model)
+        {
+            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_sendMessage", null);
+            PNHistoryResult response = new PNHistoryResult();
+            pubnub = new Pubnub(pnConfiguration);
+
+            PNResult<PNDeleteMessageResult> deleteMessageResponse = await pubnub.DeleteMessages()
+                    .Channel(model.CHANNEL_NAME)
+                    .Start(model.START_TIME)
+                    .End(model.START_TIME)
+                    .ExecuteAsync();
+
+
+
+            return PartialView("_ChatHistoryPartial", response);
+        }
+
+        private async Task<string> criar_chat_channel(chatChannelReq _model, string cd_login)
+        {
+            PNHistoryResult response = new PNHistoryResult();
+            string retorno = string.Empty;
+            try
+            {
+                criarChatChannel channel = new criarChatChannel();
+                channel.ID_PROFESSOR = Convert.ToInt64(cd_login);
+                channel.IS_GROUP = _model.isGroup;
+                channel.ID_ALUNO = _model.isGroup ? 0 : _model.idReceptor;
+                channel.ID_TURMA = _model.isGroup ? _model.idReceptor : 0;
+
+                retorno = WISEObjetos.chat.criar_chat_channel(channel);
+            }
+            catch (Exception ex)
+            {
+                telemetry.TrackException(ex);
+            }
+
+            return retorno;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Web;
+
+using fentera.entity;
+using fentera.models.rich_models;
+
+namespace fentera.viewmodels
+{
+    public class exercicioViewMode : BaseViewModel
+    {
+        /// <summary>
+        /// Edit model for a single exercise.
+        /// </summary>
+        public tb_exercicio exercicio { get; set; }
+
+    }
+}
