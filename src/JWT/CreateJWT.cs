@@ -5,7 +5,6 @@ using System.Configuration;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
-using fentera.models;
 
 namespace fentera.JWT
 {

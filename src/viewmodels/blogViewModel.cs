@@ -1,6 +1,5 @@
 using System.Web;
 using fentera.entity;
-using fentera.models;
 
 namespace fentera.viewmodels
 {

@@ -1,5 +1,4 @@
 using fentera.entity;
-using fentera.models;
 
 namespace fentera.viewmodels
 {

@@ -1,7 +1,6 @@
 using System.Web;
 
 using fentera.entity;
-using fentera.models.rich_models;
 
 namespace fentera.viewmodels
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Web;
 using fentera.entity;
-using fentera.models;
 
 namespace fentera.viewmodels
 {

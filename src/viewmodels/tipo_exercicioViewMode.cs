@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web;
 
 using fentera.entity;
-using fentera.models.rich_models;
 
 namespace fentera.viewmodels
 {

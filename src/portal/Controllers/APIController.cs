@@ -1,15 +1,8 @@
 using Amazon.S3;
 using Amazon.S3.IO;
 using Amazon.S3.Model;
-using hawk.services;
-using libphonenumber;
-using Microsoft.Ajax.Utilities;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
-using nlib;
-using nlib.auth;
-using nlib.model;
-using nlib.nmail;
 using RestSharp;
 using System.Data.SqlClient;
 using System.Drawing.Imaging;
@@ -19,26 +12,15 @@ using System.Net.Http.Headers;
 using System.Security.Claims;
 using System.Web.Configuration;
 using System.Web.Http;
-using ralvelin.framework.util.databox;
-using FenteRa.AWS;
-using FenteRa.services;
-using FenteRa.util;
 using fentera.JWT;
-using fentera.models;
 using fentera.portal.ViewModels.api;
 using fentera.services;
 
 
-using FenteRa.remote;
-using Swashbuckle.Swagger.Annotations;
 using System.Web.Http.Description;
 using Newtonsoft.Json.Linq;
 using QRCoder;
 using fentera.portal.ViewModels;
-using FenteRa.models.utilitario.core;
-using FenteRa.Repo;
-using FenteRa.services.core;
-using FenteRa.services.util;
 
 namespace fentera.portal.Controllers
 {

@@ -7,16 +7,12 @@ using System.Web.Http;
 using System.Web.Mvc;
 using fentera.entity;
 using fentera.interfaces;
-using fentera.exception;
 using fentera.comum;
-using fentera.models.rich_models;
 using System.Data;
-using FenteRa.Portal.Models;
 using fentera.remoting;
 using ralvelin.plataforma.comum.models;
 using System.IO;
 using System.Configuration;
-using ralvelin.plataforma.comum.entities;
 
 namespace fentera.portal.Controllers
 {
@@ -755,14 +751,14 @@ namespace fentera.portal.Controllers
 
             try
             {
-                IList<vw_aluno> vw_aluno = (new vw_aluno() { ID_ALUNO = aluno_id }).getList();
+                IList<vw_aluno> lista_aluno = (new vw_aluno() { ID_ALUNO = aluno_id }).getList();
 
                 APIMODEL api2 = new APIMODEL
                 {
                     ID_ERROR = 0,
                 };
                 api2.TURMAS = new List<APITurma>();
-                foreach (vw_aluno r in vw_aluno)
+                foreach (vw_aluno r in lista_aluno)
                 {
                     proc_exercicio_aluno_total_ret rex = new proc_exercicio_aluno_total()
                     {
@@ -1320,7 +1316,7 @@ namespace fentera.portal.Controllers
 
             initsessao(user.ToUpper(), passwd.ToUpper());
 
-            IList<tb_seg_usuario> tb_seg_usuario = this.WISEObjetos.seg_usuario.listar(seg_sessao.ID_USUARIO.Value);
+            tb_seg_usuario tb_seg_usuario = this.WISEObjetos.seg_usuario.listar(seg_sessao.ID_USUARIO.Value);
             DateTime dtRef = convertDate(dtref.Value);
             
             tb_aluno tb_aluno = this.WISEObjetos.aluno.login(seg_sessao.ID_USUARIO.Value, Convert.ToInt64(iddevice), dtRef);
@@ -1361,7 +1357,7 @@ namespace fentera.portal.Controllers
 
             initsessao(user.ToUpper(), passwd.ToUpper());
 
-            IList<tb_seg_usuario> tb_seg_usuario = this.WISEObjetos.seg_usuario.listar(seg_sessao.ID_USUARIO.Value);
+            tb_seg_usuario tb_seg_usuario = this.WISEObjetos.seg_usuario.listar(seg_sessao.ID_USUARIO.Value);
             DateTime dtRef = convertDate(dtref.Value);
 
             tb_aluno tb_aluno = this.WISEObjetos.aluno.login(seg_sessao.ID_USUARIO.Value, Convert.ToInt64(iddevice), dtRef);

@@ -1,4 +1,3 @@
-using hawk.services;
 using Microsoft.IdentityModel.Tokens;
 using RestSharp;
 using System;
@@ -7,17 +6,12 @@ using System.Data.SqlClient;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Transactions;
-using fentera.models;
-using FenteRa.services;
-using FenteRa.AWS;
 
 using fentera.JWT;
 using fentera.services;
 using System.Security.Cryptography;
-using FenteRa.util;
 using Amazon.S3;
 using Amazon.S3.Model;
-using nac.components;
 
 namespace fentera.portal.ViewModels.api
 {

@@ -117,7 +117,7 @@ namespace fentera.portal.web.Controllers
         public PartialViewResult encontro_salvar(EncontroDetalhe model)
         {
             ValidaSessao(PERMISSAO.Cadastro
-                , (model.id_encontro == null ? ACAO.Inserir : ACAO.Alterar)
+                , (model.id_encontro == null ? ACAO.Incluir : ACAO.Alterar)
                 , "encontro_salvar"
                 , model);
 

@@ -1,7 +1,5 @@
 using fentera.comum;
 using fentera.entity;
-using fentera.entity.Models;
-using fentera.portal.web.Common;
 using fentera.remoting;
 using fentera.viewmodels;
 using System;

@@ -5,9 +5,7 @@ using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Mvc;
-using WISEObjetos;
 using fentera.entity;
-using fentera.Repositories.Login;
 using fentera.viewmodels;
 using Microsoft.ApplicationInsights;
 
@@ -41,7 +39,7 @@ namespace fentera.portal.web.Controllers
         public PartialViewResult chat_channel_listar()
         {
             ModelState.Clear();
-            List<chatChannelList> lista = new List<chatChannelList>();
+            List<chatChannelViewList> lista = new List<chatChannelViewList>();
             try
             {
                 ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_listarpartial", null);

@@ -10,10 +10,8 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
 using fentera.entity;
-using fentera.models.rich_models;
 using fentera.viewmodels;
 using fentera.portal.Controllers;
-using WISE.Security;
 using System.Text;
 
 namespace fentera.portal.web.Controllers

@@ -1,0 +1,10 @@
+using System;
+
+namespace fentera.entity
+{
+    public class atualizarLastMsg
+    {
+        public string CHANNEL_NOME { get; set; }
+        public string MESSAGE { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace fentera.entity
+{
+    public class proc_memoclass_pacote_exercicio_criar : ProcBase
+    {
+        public int Execute()
+        {
+            return executarNumero();
+        }
+        public string DS_PACOTE { get; set; }
+        public DateTime? DT_LIBERACAO { get; set; }
+        public int? FL_CHECKPOINT { get; set; }
+        public long? ID_NIVEL { get; set; }
+        public string ID_PASSAPORTE { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_exercicio : ModelBase<tb_exercicio>
+    {
+        public string DS_AUDIO { get; set; }
+        public string DS_IMAGEM { get; set; }
+        public string DS_TEXTO { get; set; }
+        public string DS_TITULO { get; set; }
+        public string DS_VIDEO { get; set; }
+        public long? ID_EXERCICIO { get; set; }
+        public long? ID_NIVEL { get; set; }
+        public long? ID_PACOTE { get; set; }
+        public long? ID_TIPO { get; set; }
+    }
+}

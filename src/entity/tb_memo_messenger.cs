@@ -1,0 +1,21 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_memo_messenger : ModelBase<tb_memo_messenger>
+    {
+        public DateTime? DH_MSG { get; set; }
+        public string DH_MSG_TEXT { get; set; }
+        public string DS_ANEXO { get; set; }
+        public string DS_MSG { get; set; }
+        public int? FL_DIR { get; set; }
+        public long? FL_ENVIADO { get; set; }
+        public long? ID_ALUNO { get; set; }
+        public long? ID_MSG { get; set; }
+        public long? ID_ORIGEM { get; set; }
+        public long? ID_SEQ { get; set; }
+        public long? TP_ANEXO { get; set; }
+        public long? TP_ORIGEM { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_memo_textos_aluno : ModelBase<tb_memo_textos_aluno>
+    {
+        public DateTime? DH_REF { get; set; }
+        public string DH_REF_TEXT { get; set; }
+        public string DS_INTRO { get; set; }
+        public string DS_TITULO { get; set; }
+        public long? ID_ALUNO { get; set; }
+        public long? ID_MEMO_TEXTO { get; set; }
+        public long? ID_NIVEL { get; set; }
+        public long? ID_SEQ { get; set; }
+        public long? ID_SITUACAO { get; set; }
+        public long? ID_TURMA { get; set; }
+        public string NIVEL { get; set; }
+        public string NT_CC { get; set; }
+        public string NT_S { get; set; }
+        public string NT_TC { get; set; }
+        public string NT_TT { get; set; }
+        public string NT_V { get; set; }
+    }
+}

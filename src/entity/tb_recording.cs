@@ -1,0 +1,12 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_recording : ModelBase<tb_recording>
+    {
+        public string DS_TITULO { get; set; }
+        public long? ID_MEMO_RECORDING { get; set; }
+        public long? QTD_MSG { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_recording_aluno : ModelBase<tb_recording_aluno>
+    {
+        public string DS_AUDIO_ALUNO { get; set; }
+        public long? ID_ALUNO { get; set; }
+        public long? ID_MEMO_RECORDING { get; set; }
+    }
+}

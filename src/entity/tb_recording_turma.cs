@@ -1,0 +1,12 @@
+using System;
+using ralvelin.plataforma.comum.models;
+
+namespace fentera.entity
+{
+    public class tb_recording_turma : ModelBase<tb_recording_turma>
+    {
+        public string DS_TITULO { get; set; }
+        public int? FL_LIBERADO { get; set; }
+        public long? ID_MEMO_RECORDING { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace fentera.services
+{
+    public class EncontroInvitarRespond
+    {
+    }
+}
