@@ -1,13 +1,29 @@
 #!/usr/bin/env bash
-# Builds the portal and runs the tests; ends with the line "N passed, N failed".
+# Builds the portal, starts it with a new database on the test ports below (scripts/start.sh),
+# runs the tests, stops what it started, and ends with the line "N passed, N failed".
 set -u
-cd "$(dirname "$0")/.."
-dotnet build src/portal/fentera.portal.csproj -nologo -v q || exit 1
-out=$(dotnet test tests/fentera.tests.csproj -nologo 2>&1)
-rc=$?
+top=$(cd "$(dirname "$0")/.." && pwd)
+TEST_PORTAL_PORT=18080 TEST_FASTCGI_PORT=19080 TEST_DB_PORT=13380
+RUN=$top/run/test
+WEBROOT=$RUN/www
+dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
+RUN=$RUN bash "$top/scripts/stop.sh"
+rm -rf "$RUN" && mkdir -p "$WEBROOT"
+cp -r "$top"/src/portal/{bin,Views,Content,Scripts,Global.asax,Web.config} "$WEBROOT/"
+sed -i -e "s/key=\"PORTAL_PORT\" value=\"[0-9]*\"/key=\"PORTAL_PORT\" value=\"$TEST_PORTAL_PORT\"/" \
+  -e "s/key=\"FASTCGI_PORT\" value=\"[0-9]*\"/key=\"FASTCGI_PORT\" value=\"$TEST_FASTCGI_PORT\"/" \
+  -e "s/Port=[0-9]*;/Port=$TEST_DB_PORT;/g" "$WEBROOT/Web.config"
+if WEBROOT=$WEBROOT RUN=$RUN bash "$top/scripts/start.sh"; then
+  out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
+  rc=$?
+else
+  out="the portal did not start"; rc=1
+fi
+RUN=$RUN bash "$top/scripts/stop.sh"
 echo "$out"
 summary=$(echo "$out" | grep -E "Failed: +[0-9]+, Passed: +[0-9]+" | tail -1)
 passed=$(echo "$summary" | sed -E 's/.*Passed: +([0-9]+).*/\1/')
 failed=$(echo "$summary" | sed -E 's/.*Failed: +([0-9]+),.*/\1/')
-echo "${passed:-0} passed, ${failed:-0} failed"
+[ -n "$summary" ] || { passed=0; failed=1; }
+echo "${passed} passed, ${failed} failed"
 [ -n "$summary" ] && exit $rc || exit 1

@@ -7,5 +7,6 @@ namespace fentera.entity
     {
         public string DS_LINK { get; set; }
         public long? ID_MENU { get; set; }
+        public string DS_MENU { get; set; }
     }
 }

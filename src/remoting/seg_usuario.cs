@@ -13,7 +13,7 @@ namespace fentera.remoting
 
         public tb_seg_usuario listar(long ID_USUARIO)
         {
-            throw new NotImplementedException();
+            return new tb_seg_usuario { ID_USUARIO = ID_USUARIO }.getFirst();
         }
 
         public WISELista<tb_seg_usuario> listar(WISEPaginacao paginacao, WISEFiltro filtro, tb_seg_usuario seg_usuario)

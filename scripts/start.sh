@@ -1,0 +1,79 @@
+#!/usr/bin/env bash
+# Builds and starts the portal on 127.0.0.1: a private MariaDB (loading db/ when its database is
+# missing), fastcgi-mono-server4 and nginx, with the ports of the web root's Web.config
+# (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port). scripts/stop.sh stops them.
+# WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given.
+set -eu
+top=$(cd "$(dirname "$0")/.." && pwd)
+WEBROOT=${WEBROOT:-$top/src/portal}
+RUN=${RUN:-$top/run/portal}
+config="$WEBROOT/Web.config"
+setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"]*\)\".*/\1/p" "$config" | head -1; }
+connection() { sed -n "s/.*name=\"fentera\".*[;\"]$1=\([^;\"]*\).*/\1/p" "$config" | head -1; }
+PORT=$(setting PORTAL_PORT); FCGI=$(setting FASTCGI_PORT)
+DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection Password)
+
+if [ "$WEBROOT" = "$top/src/portal" ]; then
+  dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; exit 1; }
+fi
+mkdir -p "$RUN/tmp" "$RUN/log" "$RUN/mail"
+
+# MariaDB, private to this run folder.
+if [ ! -d "$RUN/db/mysql" ]; then
+  mariadb-install-db --no-defaults --datadir="$RUN/db" --user=root --auth-root-authentication-method=normal \
+    --skip-test-db > "$RUN/log/db-install.log" 2>&1
+fi
+nohup mariadbd --no-defaults --datadir="$RUN/db" --port="$DBPORT" --bind-address=127.0.0.1 --socket="$RUN/db.sock" \
+  --pid-file="$RUN/db.pid" --user=root --log-error="$RUN/log/db.err" --skip-log-bin > /dev/null 2>&1 &
+sql() { mariadb --no-defaults --socket="$RUN/db.sock" -uroot "$@"; }
+for i in $(seq 60); do sql -e "SELECT 1" >/dev/null 2>&1 && break; sleep 1; done
+for db in fentera dbsite; do
+  if [ -z "$(sql -N -e "SHOW DATABASES LIKE '$db'")" ]; then
+    sql -e "CREATE DATABASE $db CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
+      CREATE USER IF NOT EXISTS '$DBUSER'@'127.0.0.1' IDENTIFIED BY '$DBPASS';
+      CREATE USER IF NOT EXISTS '$DBUSER'@'localhost' IDENTIFIED BY '$DBPASS';
+      GRANT ALL ON $db.* TO '$DBUSER'@'127.0.0.1'; GRANT ALL ON $db.* TO '$DBUSER'@'localhost';"
+    for f in "$top"/db/$db/*.sql; do [ -f "$f" ] && sql "$db" < "$f"; done
+  fi
+done
+
+# fastcgi-mono-server4 runs the application; nginx answers the browser.
+(cd "$RUN" && MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \
+  /socket=tcp:127.0.0.1:"$FCGI" > "$RUN/log/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid")
+cat > "$RUN/nginx.conf" <<CONF
+daemon off;
+worker_processes 1;
+pid $RUN/nginx.pid;
+error_log $RUN/log/nginx.err;
+events {}
+http {
+  include /etc/nginx/mime.types;
+  access_log $RUN/log/access.log;
+  client_max_body_size 500m;
+  client_body_temp_path $RUN/tmp/body;
+  fastcgi_temp_path $RUN/tmp/fastcgi;
+  proxy_temp_path $RUN/tmp/proxy;
+  uwsgi_temp_path $RUN/tmp/uwsgi;
+  scgi_temp_path $RUN/tmp/scgi;
+  server {
+    listen 127.0.0.1:$PORT;
+    root $WEBROOT;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_param PATH_INFO "";
+      fastcgi_pass 127.0.0.1:$FCGI;
+      fastcgi_read_timeout 300s;
+    }
+  }
+}
+CONF
+nohup nginx -c "$RUN/nginx.conf" > "$RUN/log/nginx.out" 2>&1 &
+
+for i in $(seq 180); do
+  code=$(curl -s -o /dev/null -w "%{http_code}" "http://127.0.0.1:$PORT/acesso/entrar" || true)
+  [ "$code" = "200" ] && break
+  sleep 1
+done
+[ "$code" = "200" ] || { echo "the portal did not answer (see $RUN/log)"; exit 1; }
+echo "Portal: http://127.0.0.1:$PORT/"
