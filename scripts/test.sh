@@ -3,7 +3,7 @@
 # runs the tests, stops what it started, and ends with the line "N passed, N failed".
 set -u
 top=$(cd "$(dirname "$0")/.." && pwd)
-TEST_PORTAL_PORT=18080 TEST_FASTCGI_PORT=19080 TEST_DB_PORT=13380
+TEST_PORTAL_PORT=${TEST_PORTAL_PORT:-18080} TEST_FASTCGI_PORT=${TEST_FASTCGI_PORT:-19080} TEST_DB_PORT=${TEST_DB_PORT:-13380}
 RUN=$top/run/test
 WEBROOT=$RUN/www
 dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }

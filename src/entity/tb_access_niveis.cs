@@ -8,5 +8,6 @@ namespace fentera.entity
         public long? CODIGO { get; set; }
         public string NIVEL { get; set; }
         public long? FL_ATIVO { get; set; }
+        public string DS_IDIOMA { get; set; }
     }
 }

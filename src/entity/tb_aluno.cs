@@ -23,5 +23,7 @@ namespace fentera.entity
         public uint dia2 { get; set; }
         public uint mes1 { get; set; }
         public uint mes2 { get; set; }
+        public DateTime? DT_NASCIMENTO { get; set; }
+        public long? ID_CURSO { get; set; }
     }
 }

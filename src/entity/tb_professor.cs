@@ -8,5 +8,7 @@ namespace fentera.entity
         public long? ID_PROFESSOR { get; set; }
         public long? ID_SITUACAO { get; set; }
         public long? ID_USUARIO { get; set; }
+        public string DS_NOME { get; set; }
+        public string DS_EMAIL { get; set; }
     }
 }

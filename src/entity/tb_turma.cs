@@ -7,9 +7,10 @@ namespace fentera.entity
     {
         public long? CODIGO { get; set; }
         public string DESCRICAO { get; set; }
-        public string NIVEL_CODIGO { get; set; }
+        public long? NIVEL_CODIGO { get; set; }
         public string NIVEL_DESCRICAO { get; set; }
         public long? QT_ALUNOS { get; set; }
         public string STATUS { get; set; }
+        public long? ID_PROFESSOR { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using fentera.entity;
 
 namespace fentera.remoting
@@ -76,6 +77,26 @@ namespace fentera.remoting
         protected ServicoBase(tb_seg_sessao sessao)
         {
             this.sessao = sessao;
+        }
+
+        /// <summary>Dropdown das linhas (colunas value e text) que a consulta devolve.</summary>
+        protected static WISESelect selecionar(string sql, object parametros = null)
+        {
+            var s = new WISESelect();
+            s.AddRange(Banco.consultar<SelectValue>(sql, parametros));
+            return s;
+        }
+
+        /// <summary>Dropdown de uma lista de tb_lista.</summary>
+        protected static WISESelect lista(string CD_LISTA)
+        {
+            return selecionar("SELECT VALOR AS value, TEXTO AS text FROM tb_lista WHERE CD_LISTA = @CD_LISTA ORDER BY NR_ORDEM, VALOR", new { CD_LISTA });
+        }
+
+        /// <summary>A ordem pedida no filtro, se é uma das opções; senão a primeira.</summary>
+        protected static string ordem(WISEFiltro filtro, List<SelectValue> opcoes)
+        {
+            return filtro != null && opcoes.Exists(o => o.value == filtro.ordenacao) ? filtro.ordenacao : opcoes[0].value;
         }
     }
 }

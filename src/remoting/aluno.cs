@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using fentera.entity;
 using ralvelin.plataforma.comum.models;
 using fentera.services;
@@ -13,12 +14,32 @@ namespace fentera.remoting
 
         public tb_aluno listar(long ID_ALUNO)
         {
-            throw new NotImplementedException();
+            return Banco.consultar<tb_aluno>("SELECT * FROM vw_aluno WHERE ID_ALUNO = @ID_ALUNO", new { ID_ALUNO }).FirstOrDefault();
         }
 
         public WISELista<tb_aluno> listar(WISEPaginacao paginacao, WISEFiltro filtro, tb_aluno aluno)
         {
-            throw new NotImplementedException();
+            aluno = aluno ?? new tb_aluno();
+            var where = new List<string> { "1 = 1" };
+            if (aluno.ID_ALUNO != null) where.Add("ID_ALUNO = @ID_ALUNO");
+            if (aluno.ID_USUARIO != null) where.Add("ID_USUARIO = @ID_USUARIO");
+            if (!string.IsNullOrWhiteSpace(aluno.DS_NOME)) where.Add("DS_NOME LIKE CONCAT('%', @DS_NOME, '%')");
+            if (!string.IsNullOrWhiteSpace(aluno.CD_MATRICULA)) where.Add("CD_MATRICULA = @CD_MATRICULA");
+            if (!string.IsNullOrWhiteSpace(aluno.DESCRICAO_TURMA)) where.Add("DESCRICAO_TURMA LIKE CONCAT('%', @DESCRICAO_TURMA, '%')");
+            if ((aluno.ID_SITUACAO ?? 0) != 0) where.Add("ID_SITUACAO = @ID_SITUACAO");
+            if (aluno.FL_TIPOMATRICULA != null && aluno.FL_TIPOMATRICULA != 99) where.Add("FL_TIPOMATRICULA = @FL_TIPOMATRICULA");
+            if ((aluno.ACCESS_TURMA ?? 0) != 0) where.Add("ACCESS_TURMA = @ACCESS_TURMA");
+            if (aluno.dia1 > 0)
+                where.Add(aluno.mes1 * 100 + aluno.dia1 <= aluno.mes2 * 100 + aluno.dia2
+                    ? "MONTH(DT_NASCIMENTO) * 100 + DAY(DT_NASCIMENTO) BETWEEN @ini AND @fim"
+                    : "(MONTH(DT_NASCIMENTO) * 100 + DAY(DT_NASCIMENTO) >= @ini OR MONTH(DT_NASCIMENTO) * 100 + DAY(DT_NASCIMENTO) <= @fim)");
+            var ordens = new List<SelectValue> { new SelectValue { value = "DS_NOME", text = "Nome" }, new SelectValue { value = "CD_MATRICULA", text = "Matrícula" } };
+            var linhas = Banco.consultar<tb_aluno>("SELECT * FROM vw_aluno WHERE " + string.Join(" AND ", where) + " ORDER BY " + ordem(filtro, ordens), new
+            {
+                aluno.ID_ALUNO, aluno.ID_USUARIO, aluno.DS_NOME, aluno.CD_MATRICULA, aluno.DESCRICAO_TURMA, aluno.ID_SITUACAO,
+                aluno.FL_TIPOMATRICULA, aluno.ACCESS_TURMA, ini = aluno.mes1 * 100 + aluno.dia1, fim = aluno.mes2 * 100 + aluno.dia2
+            });
+            return new WISELista<tb_aluno>(linhas, paginacao, ordens);
         }
 
         public long salvar(tb_aluno aluno)
@@ -28,32 +49,39 @@ namespace fentera.remoting
 
         public WISESelect selectlistAccess(string tipo)
         {
-            throw new NotImplementedException();
+            switch (tipo)
+            {
+                case "IDIOMA": return selecionar("SELECT DISTINCT DS_IDIOMA AS value, DS_IDIOMA AS text FROM tb_access_niveis ORDER BY DS_IDIOMA");
+                case "NIVEL": return selecionar("SELECT CODIGO AS value, NIVEL AS text FROM tb_access_niveis ORDER BY NIVEL");
+                case "NIVEL2": return selecionar("SELECT CODIGO AS value, NIVEL AS text FROM tb_access_niveis WHERE FL_ATIVO = 1 ORDER BY CODIGO");
+                case "TURMA": return selectlistTurma();
+                default: return new WISESelect();
+            }
         }
 
         public WISESelect selectlistCurso()
         {
-            throw new NotImplementedException();
+            return lista("CURSO");
         }
 
         public WISESelect selectlistSituacao()
         {
-            throw new NotImplementedException();
+            return lista("SITUACAO");
         }
 
         public WISESelect selectlistTipoMatricula()
         {
-            throw new NotImplementedException();
+            return lista("TIPO_MATRICULA");
         }
 
         public WISESelect selectlistTurma()
         {
-            throw new NotImplementedException();
+            return selecionar("SELECT CODIGO AS value, DESCRICAO AS text FROM tb_turma WHERE STATUS = 'N' ORDER BY DESCRICAO");
         }
 
         public WISESelect turmaListNivalwise(long ID_NIVEL)
         {
-            throw new NotImplementedException();
+            return selecionar("SELECT CODIGO AS value, DESCRICAO AS text FROM tb_turma WHERE NIVEL_CODIGO = @ID_NIVEL AND STATUS = 'N' ORDER BY DESCRICAO", new { ID_NIVEL });
         }
 
         public tb_aluno login(long ID_USUARIO, long ID_DISPOSITIVO, DateTime DH_REF)
