@@ -38,7 +38,7 @@ for db in fentera dbsite; do
 done
 
 # fastcgi-mono-server4 runs the application; nginx answers the browser.
-(cd "$RUN" && MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \
+(cd "$RUN"; MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \
   /socket=tcp:127.0.0.1:"$FCGI" > "$RUN/log/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid")
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;
