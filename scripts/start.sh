@@ -2,7 +2,8 @@
 # Builds and starts the portal on 127.0.0.1: a private MariaDB (loading db/ when its database is
 # missing), fastcgi-mono-server4 and nginx, with the ports of the web root's Web.config
 # (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port). scripts/stop.sh stops them.
-# WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given.
+# WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given; the Web.config
+# of another WEBROOT (a copy, as scripts/test.sh makes) gets RUN/mail as its mail pickup folder.
 set -eu
 top=$(cd "$(dirname "$0")/.." && pwd)
 WEBROOT=${WEBROOT:-$top/src/portal}
@@ -15,6 +16,8 @@ DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection P
 
 if [ "$WEBROOT" = "$top/src/portal" ]; then
   dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; exit 1; }
+else
+  sed -i "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$RUN/mail\"#" "$config"
 fi
 mkdir -p "$RUN/tmp" "$RUN/log" "$RUN/mail"
 

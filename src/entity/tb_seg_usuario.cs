@@ -8,6 +8,7 @@ namespace fentera.entity
         public string CD_LOGIN { get; set; }
         public DateTime? DH_ULT_ACESSO { get; set; }
         public string DS_NOME { get; set; }
+        public string DS_EMAIL { get; set; }
         public string DS_SENHA { get; set; }
         public bool? FL_ATIVO { get; set; }
         public bool? FL_TROCARSENHA { get; set; }

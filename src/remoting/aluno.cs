@@ -44,7 +44,18 @@ namespace fentera.remoting
 
         public long salvar(tb_aluno aluno)
         {
-            throw new NotImplementedException();
+            var a = aluno;
+            var campos = new
+            {
+                a.ID_ALUNO, a.CD_MATRICULA, a.DS_NOME, a.DS_EMAIL, a.DT_NASCIMENTO, a.ACCESS_TURMA, a.ID_SITUACAO, a.FL_TIPOMATRICULA, a.ID_CURSO, a.PEC
+            };
+            if (a.ID_ALUNO == null)
+                return Banco.inserir("INSERT INTO tb_aluno (CD_MATRICULA, DS_NOME, DS_EMAIL, DT_NASCIMENTO, ACCESS_TURMA, ID_SITUACAO, FL_TIPOMATRICULA, ID_CURSO, PEC) " +
+                    "VALUES (@CD_MATRICULA, @DS_NOME, @DS_EMAIL, @DT_NASCIMENTO, @ACCESS_TURMA, COALESCE(@ID_SITUACAO, 1), COALESCE(@FL_TIPOMATRICULA, 1), @ID_CURSO, @PEC)", campos);
+            Banco.executar("UPDATE tb_aluno SET CD_MATRICULA = COALESCE(@CD_MATRICULA, CD_MATRICULA), DS_NOME = COALESCE(@DS_NOME, DS_NOME), DS_EMAIL = @DS_EMAIL, " +
+                "DT_NASCIMENTO = @DT_NASCIMENTO, ACCESS_TURMA = @ACCESS_TURMA, ID_SITUACAO = COALESCE(@ID_SITUACAO, ID_SITUACAO), " +
+                "FL_TIPOMATRICULA = COALESCE(@FL_TIPOMATRICULA, FL_TIPOMATRICULA), ID_CURSO = @ID_CURSO, PEC = @PEC WHERE ID_ALUNO = @ID_ALUNO", campos);
+            return a.ID_ALUNO.Value;
         }
 
         public WISESelect selectlistAccess(string tipo)

@@ -11,9 +11,10 @@ namespace fentera.remoting
     {
         public geral(tb_seg_sessao sessao) : base(sessao) { }
 
+        /// <summary>O endereço do CEP (só os dígitos), ou null se não está no banco.</summary>
         public object getCEP(string cd_cep)
         {
-            throw new NotImplementedException();
+            return new tb_cep { CD_CEP = (cd_cep ?? "").Replace("-", "").Trim() }.getFirst();
         }
     }
 }

@@ -13,12 +13,22 @@ namespace fentera.remoting
 
         public WISELista<tb_turma> listar(WISEPaginacao paginacao, WISEFiltro filtro, tb_turma turma)
         {
-            throw new NotImplementedException();
+            turma = turma ?? new tb_turma();
+            var where = new List<string> { "1 = 1" };
+            if (!string.IsNullOrWhiteSpace(turma.STATUS)) where.Add("t.STATUS = @STATUS");
+            if (!string.IsNullOrWhiteSpace(turma.DESCRICAO)) where.Add("t.DESCRICAO LIKE CONCAT('%', @DESCRICAO, '%')");
+            if (turma.NIVEL_CODIGO != null) where.Add("t.NIVEL_CODIGO = @NIVEL_CODIGO");
+            if (turma.ID_PROFESSOR != null) where.Add("t.ID_PROFESSOR = @ID_PROFESSOR");
+            var ordens = new List<SelectValue> { new SelectValue { value = "DESCRICAO", text = "Descrição" }, new SelectValue { value = "CODIGO", text = "Código" } };
+            var linhas = Banco.consultar<tb_turma>("SELECT t.*, n.NIVEL AS NIVEL_DESCRICAO, (SELECT COUNT(*) FROM tb_aluno a WHERE a.ACCESS_TURMA = t.CODIGO) AS QT_ALUNOS " +
+                "FROM tb_turma t LEFT JOIN tb_access_niveis n ON n.CODIGO = t.NIVEL_CODIGO WHERE " + string.Join(" AND ", where) + " ORDER BY t." + ordem(filtro, ordens),
+                new { turma.STATUS, turma.DESCRICAO, turma.NIVEL_CODIGO, turma.ID_PROFESSOR });
+            return new WISELista<tb_turma>(linhas, paginacao, ordens);
         }
 
         public WISESelect selectlistSituacao()
         {
-            throw new NotImplementedException();
+            return lista("TURMA_SITUACAO");
         }
 
         public WISELista<tb_turma> listarByProfessor(int ID_PROFESSOR)
