@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds and starts the portal on 127.0.0.1: a private MariaDB (loading db/ when its database is
 # missing), fastcgi-mono-server4 and nginx, with the ports of the web root's Web.config
-# (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port). scripts/stop.sh stops them.
+# (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port), and s3rver on the port of S3Endpoint.
+# scripts/stop.sh stops them.
 # WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given.
 set -eu
 top=$(cd "$(dirname "$0")/.." && pwd)
@@ -17,6 +18,12 @@ if [ "$WEBROOT" = "$top/src/portal" ]; then
   dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; exit 1; }
 fi
 mkdir -p "$RUN/tmp" "$RUN/log" "$RUN/mail"
+
+# s3rver, the stand-in for S3, on the port of the setting S3Endpoint, its data in RUN/s3.
+[ -d "$top/node_modules/s3rver" ] || (cd "$top" && npm install --no-audit --no-fund > "$RUN/log/npm.log" 2>&1)
+mkdir -p "$RUN/s3"
+nohup "$top/node_modules/.bin/s3rver" -d "$RUN/s3" -a 127.0.0.1 -p "$(setting S3Endpoint | sed -E 's|.*:([0-9]+).*|\1|')" \
+  > "$RUN/log/s3rver.log" 2>&1 & echo $! > "$RUN/s3.pid"
 
 # MariaDB, private to this run folder.
 if [ ! -d "$RUN/db/mysql" ]; then
