@@ -26,5 +26,20 @@ document.addEventListener('submit', function (e) {
         });
         return;
     }
-    postar(f.action, new FormData(f), alvo(f));
+    arquivos(f, new FormData(f)).then(function (corpo) { postar(f.action, corpo, alvo(f)); });
 });
+// A file input with data-nome writes its file's name into the input whose id is data-nome, and its
+// form sends the file as listFilesNomes (the name) and listFilesSrc (a data URL).
+document.addEventListener('change', function (e) {
+    var i = e.target, nome = i.getAttribute('data-nome');
+    if (nome && i.files.length) document.getElementById(nome).value = i.files[0].name;
+});
+function arquivos(f, corpo) {
+    return Promise.all(Array.prototype.map.call(f.querySelectorAll('input[type=file][data-nome]'), function (i) {
+        return i.files.length && new Promise(function (feito) {
+            var r = new FileReader();
+            r.onload = function () { corpo.append('listFilesNomes', i.files[0].name); corpo.append('listFilesSrc', r.result); feito(); };
+            r.readAsDataURL(i.files[0]);
+        });
+    })).then(function () { return corpo; });
+}
