@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ralvelin.plataforma.comum.models;
 
 namespace fentera.entity
@@ -21,5 +22,15 @@ namespace fentera.entity
         public string NT_TC { get; set; }
         public string NT_TT { get; set; }
         public string NT_V { get; set; }
+
+        /// <summary>DH_REF: as cópias alteradas desde essa data.</summary>
+        protected override void filtrar(List<string> where, Dictionary<string, object> parametros)
+        {
+            if (DH_REF != null)
+            {
+                where.Add("DH_ALT >= @DH_REF");
+                parametros["DH_REF"] = DH_REF;
+            }
+        }
     }
 }
