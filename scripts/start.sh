@@ -25,7 +25,7 @@ mkdir -p "$RUN/tmp" "$RUN/log" "$RUN/mail"
 # s3rver, the stand-in for S3, on the port of the setting S3Endpoint, its data in RUN/s3.
 [ -d "$top/node_modules/s3rver" ] || (cd "$top" && npm install --no-audit --no-fund > "$RUN/log/npm.log" 2>&1)
 mkdir -p "$RUN/s3"
-nohup "$top/node_modules/.bin/s3rver" -d "$RUN/s3" -a 127.0.0.1 -p "$(setting S3Endpoint | sed -E 's|.*:([0-9]+).*|\1|')" \
+nohup "$top/node_modules/.bin/s3rver" -d "$RUN/s3" --configure-bucket "$(setting videoBucketName)" -a 127.0.0.1 -p "$(setting S3Endpoint | sed -E 's|.*:([0-9]+).*|\1|')" \
   > "$RUN/log/s3rver.log" 2>&1 & echo $! > "$RUN/s3.pid"
 
 # MariaDB, private to this run folder.

@@ -36,6 +36,16 @@ namespace fentera.tests
             return Send(HttpMethod.Post, path, campos).Content.ReadAsStringAsync().Result;
         }
 
+        /// <summary>Posts a form with a file, as multipart/form-data.</summary>
+        public string PostArquivo(string path, string nomeArquivo, byte[] conteudo, params string[] campos)
+        {
+            var form = new MultipartFormDataContent();
+            for (int i = 0; i < campos.Length; i += 2)
+                form.Add(new StringContent(campos[i + 1]), campos[i]);
+            form.Add(new ByteArrayContent(conteudo), "arquivo", nomeArquivo);
+            return client.PostAsync(path, form).Result.Content.ReadAsStringAsync().Result;
+        }
+
         public string Get(string path)
         {
             return Send(HttpMethod.Get, path).Content.ReadAsStringAsync().Result;

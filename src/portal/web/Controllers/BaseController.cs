@@ -1,5 +1,7 @@
 using System;
+
 using System.Web.Mvc;
+using System.Web.Routing;
 using fentera.entity;
 using fentera.interfaces;
 using fentera.remoting;
@@ -101,6 +103,21 @@ namespace fentera.portal.web.Controllers
         {
             if (seg_sessao == null)
                 Session[SESSAO] = Create.seg_sessao().login(__ANONYMOUS__, "1", Request.UserHostAddress, 0, 0, 0);
+        }
+
+        /// <summary>
+        /// Uma ação assíncrona termina numa thread sem o HttpContext da requisição (o ASP.NET do Mono
+        /// não o leva adiante): o resultado é executado com ele de volta.
+        /// </summary>
+        protected override IAsyncResult BeginExecute(RequestContext requestContext, AsyncCallback callback, object state)
+        {
+            var contexto = System.Web.HttpContext.Current;
+            return base.BeginExecute(requestContext, resultado =>
+            {
+                System.Web.HttpContext.Current = contexto;
+                if (callback != null)
+                    callback(resultado);
+            }, state);
         }
 
         /// <summary>Sessão inválida volta à entrada com o motivo.</summary>

@@ -306,7 +306,7 @@ namespace fentera.portal.web.Controllers
             
             try
             {
-                s3Client = new AmazonS3Client(videoAwsAccessKeyId, videoAwsSecretAccessKey, new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3Endpoint"], ForcePathStyle = true });
+                s3Client = new AmazonS3Client(videoAwsAccessKeyId, videoAwsSecretAccessKey, new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3Endpoint"], ForcePathStyle = true, SignatureVersion = "2" });
                 string filepath = $"{Uri.EscapeUriString(folderName)}" + "/" + $"{fileName}";
                 var fileTransferUtility = new TransferUtility(s3Client);
 
