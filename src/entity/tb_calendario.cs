@@ -13,5 +13,6 @@ namespace fentera.entity
         public long? NR_ANO { get; set; }
         public long? NR_DIA { get; set; }
         public long? NR_MES { get; set; }
+        public string DS_TIPO { get; set; }
     }
 }

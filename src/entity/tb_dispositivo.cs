@@ -13,5 +13,6 @@ namespace fentera.entity
         public string DEV_VERSION { get; set; }
         public string DS_FCM_TOKEN { get; set; }
         public long? ID_DISPOSITIVO { get; set; }
+        public long? ID_ALUNO { get; set; }
     }
 }

@@ -12,5 +12,6 @@ namespace fentera.entity
         public int? FL_SITUACAO { get; set; }
         public string HR_EVENTO { get; set; }
         public long? ID_EVENTO { get; set; }
+        public long? ID_NIVEL { get; set; }
     }
 }

@@ -7,5 +7,8 @@ namespace fentera.entity
     {
         public int? FL_SITUACAO { get; set; }
         public long? ID_EVENTO { get; set; }
+        public long? ID_ALUNO { get; set; }
+        public string DS_NOME { get; set; }
+        public string DH_ALT_TEXT { get; set; }
     }
 }

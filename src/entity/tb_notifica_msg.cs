@@ -14,5 +14,6 @@ namespace fentera.entity
         public long? ID_ALUNO { get; set; }
         public long? ID_MENSAGEM { get; set; }
         public long? ID_NOTIFICACAO { get; set; }
+        public string DS_TITULO_PT { get; set; }
     }
 }
