@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds and starts the portal on 127.0.0.1: a private MariaDB (loading db/ when its database is
 # missing), fastcgi-mono-server4 and nginx, with the ports of the web root's Web.config
-# (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port). scripts/stop.sh stops them.
+# (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port), and the phone push stand-in on the
+# port of PUSH_URL. scripts/stop.sh stops them.
 # WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given.
 set -eu
 top=$(cd "$(dirname "$0")/.." && pwd)
@@ -11,7 +12,7 @@ config="$WEBROOT/Web.config"
 setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"]*\)\".*/\1/p" "$config" | head -1; }
 connection() { sed -n "s/.*name=\"fentera\".*[;\"]$1=\([^;\"]*\).*/\1/p" "$config" | head -1; }
 PORT=$(setting PORTAL_PORT); FCGI=$(setting FASTCGI_PORT)
-DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection Password)
+PUSH=$(setting PUSH_URL | sed -E 's#.*:([0-9]+)/?.*#\1#'); DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection Password)
 
 if [ "$WEBROOT" = "$top/src/portal" ]; then
   dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; exit 1; }
@@ -36,6 +37,9 @@ for db in fentera dbsite; do
     for f in "$top"/db/$db/*.sql; do [ -f "$f" ] && sql "$db" < "$f"; done
   fi
 done
+
+# The phone push stand-in.
+nohup node "$top/stubs/push.js" "$PUSH" > "$RUN/log/push.log" 2>&1 & echo $! > "$RUN/push.pid"
 
 # fastcgi-mono-server4 runs the application; nginx answers the browser.
 (cd "$RUN"; MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \
