@@ -1,5 +1,6 @@
 // Posts a menu link, a link with data-post (and its data-params) or a form, and puts the partial
 // view returned into the element named by data-target, or else the form's or link's screen (#conteudo).
+// A form's data-join names fields sent once, their values (checked boxes, chosen options) joined by commas.
 function alvo(el) {
     var nome = el.getAttribute('data-target');
     return nome ? document.getElementById(nome) : (el.closest('.tela') || document.getElementById('conteudo'));
@@ -26,5 +27,7 @@ document.addEventListener('submit', function (e) {
         });
         return;
     }
-    postar(f.action, new FormData(f), alvo(f));
+    var dados = new FormData(f);
+    (f.getAttribute('data-join') || '').split(' ').forEach(function (n) { if (n) dados.set(n, dados.getAll(n).join(',')); });
+    postar(f.action, dados, alvo(f));
 });
