@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ralvelin.plataforma.comum.models;
 
 namespace fentera.entity
@@ -22,5 +23,14 @@ namespace fentera.entity
         public long? ID_SITUACAO { get; set; }
         public long? ID_TIPO { get; set; }
         public long? ID_TURMA { get; set; }
+        /// <summary>ID_EXERCICIO_DIFER: os exercícios diferentes desse.</summary>
+        protected override void filtrar(List<string> where, Dictionary<string, object> parametros)
+        {
+            if (ID_EXERCICIO_DIFER != null)
+            {
+                where.Add("ID_EXERCICIO <> @ID_EXERCICIO_DIFER");
+                parametros["ID_EXERCICIO_DIFER"] = ID_EXERCICIO_DIFER;
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ralvelin.plataforma.comum.models;
 
 namespace fentera.entity
@@ -17,5 +18,14 @@ namespace fentera.entity
         public long? ID_SEQ { get; set; }
         public long? TP_ANEXO { get; set; }
         public long? TP_ORIGEM { get; set; }
+        /// <summary>DH_MSG: as mensagens gravadas ou alteradas desde essa data.</summary>
+        protected override void filtrar(List<string> where, Dictionary<string, object> parametros)
+        {
+            if (DH_MSG != null)
+            {
+                where.Remove("`DH_MSG` = @DH_MSG");
+                where.Add("DH_ALT >= @DH_MSG");
+            }
+        }
     }
 }

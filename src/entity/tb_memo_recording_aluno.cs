@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ralvelin.plataforma.comum.models;
 
 namespace fentera.entity
@@ -18,5 +19,14 @@ namespace fentera.entity
         public long? ID_SITUACAO { get; set; }
         public long? ID_TURMA { get; set; }
         public string NIVEL { get; set; }
+        /// <summary>DH_REF: os recordings alterados desde essa data.</summary>
+        protected override void filtrar(List<string> where, Dictionary<string, object> parametros)
+        {
+            if (DH_REF != null)
+            {
+                where.Add("DH_ALT >= @DH_REF");
+                parametros["DH_REF"] = DH_REF;
+            }
+        }
     }
 }

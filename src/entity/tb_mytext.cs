@@ -10,5 +10,9 @@ namespace fentera.entity
         public long? ID_SITUACAO { get; set; }
         public long? NR_MSG { get; set; }
         public long? NR_MSG_ABERTAS { get; set; }
+        public string DS_INTRO { get; set; }
+        public string DS_TEXTO { get; set; }
+        public long? ID_NIVEL { get; set; }
+        public string NIVEL { get; set; }
     }
 }
