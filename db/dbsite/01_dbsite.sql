@@ -1,0 +1,25 @@
+-- The second database (connection string dbsite): the school site's copy of the calendar days and the
+-- events, brought up to date by apiremoto/sync_dbsite with what changed in fentera (tb_dbsite_sync).
+
+CREATE TABLE tb_calendario (
+  ID_CALENDARIO BIGINT PRIMARY KEY,
+  CD_TIPO BIGINT NOT NULL DEFAULT 1,
+  ID_ALUNO BIGINT NOT NULL DEFAULT 0,
+  NR_DIA BIGINT NOT NULL,
+  NR_MES BIGINT NOT NULL,
+  NR_ANO BIGINT NOT NULL,
+  DS_EVENTO VARCHAR(500) NULL,
+  ID_SITUACAO BIGINT NOT NULL DEFAULT 1,
+  DH_ALT DATETIME NULL
+);
+
+CREATE TABLE tb_evento (
+  ID_EVENTO BIGINT PRIMARY KEY,
+  DS_TITULO VARCHAR(200) NULL,
+  DS_EVENTO TEXT NULL,
+  DT_EVENTO DATE NULL,
+  HR_EVENTO VARCHAR(5) NULL,
+  ID_NIVEL BIGINT NOT NULL DEFAULT 0,
+  FL_SITUACAO INT NOT NULL DEFAULT 1,
+  DH_ALT DATETIME NULL
+);
