@@ -95,14 +95,39 @@ namespace fentera.remoting
             return selecionar("SELECT CODIGO AS value, DESCRICAO AS text FROM tb_turma WHERE NIVEL_CODIGO = @ID_NIVEL AND STATUS = 'N' ORDER BY DESCRICAO", new { ID_NIVEL });
         }
 
+        /// <summary>
+        /// O aluno do usuário (domínio 2), com os seus exercícios (EX_TOTAL) e os respondidos (EX_FEITO); o celular passa a ser
+        /// dele. Sem aluno, um vazio.
+        /// </summary>
         public tb_aluno login(long ID_USUARIO, long ID_DISPOSITIVO, DateTime DH_REF)
         {
-            throw new NotImplementedException();
+            tb_aluno a = Banco.consultar<tb_aluno>("SELECT a.*, (SELECT COUNT(*) FROM tb_memo_exercicio_aluno e WHERE e.ID_ALUNO = a.ID_ALUNO) AS EX_TOTAL, " +
+                "(SELECT COUNT(*) FROM tb_memo_exercicio_aluno e WHERE e.ID_ALUNO = a.ID_ALUNO AND e.ID_SITUACAO = 2) AS EX_FEITO " +
+                "FROM vw_aluno a JOIN tb_seg_usuario u ON u.ID_USUARIO = a.ID_USUARIO WHERE a.ID_USUARIO = @ID_USUARIO AND u.ID_DOMINIO = 2",
+                new { ID_USUARIO }).FirstOrDefault() ?? new tb_aluno();
+            if (a.ID_ALUNO != null && ID_DISPOSITIVO > 0)
+                new dispositivo(sessao).salvar(new tb_dispositivo { ID_DISPOSITIVO = ID_DISPOSITIVO, ID_ALUNO = a.ID_ALUNO });
+            return a;
         }
 
+        /// <summary>
+        /// Liga a matrícula (CGM) com a sua senha a um e-mail e senha: o usuário do aluno no domínio 2, de login CGM, é criado
+        /// ou alterado, e o celular passa a ser do aluno. Sem matrícula com essa senha, um aluno vazio.
+        /// </summary>
         public tb_aluno register_aluno(int CGM, string DS_SENHA_CGM, string DS_EMAIL, string DS_SENHA, long ID_DISPOSITIVO)
         {
-            throw new NotImplementedException();
+            tb_aluno a = Banco.consultar<tb_aluno>("SELECT * FROM tb_aluno WHERE CD_MATRICULA = @CGM AND UPPER(DS_SENHA_MATRICULA) = @DS_SENHA_CGM",
+                new { CGM = CGM.ToString(), DS_SENHA_CGM }).FirstOrDefault();
+            if (a == null)
+                return new tb_aluno();
+            Banco.executar("INSERT INTO tb_seg_usuario (ID_DOMINIO, CD_LOGIN, DS_NOME, DS_EMAIL, DS_SENHA) VALUES (2, @CD_LOGIN, @DS_NOME, @DS_EMAIL, @DS_SENHA) " +
+                "ON DUPLICATE KEY UPDATE DS_EMAIL = VALUES(DS_EMAIL), DS_SENHA = VALUES(DS_SENHA)", new { CD_LOGIN = a.CD_MATRICULA, a.DS_NOME, DS_EMAIL, DS_SENHA });
+            a.ID_USUARIO = Convert.ToInt64(Banco.escalar("SELECT ID_USUARIO FROM tb_seg_usuario WHERE ID_DOMINIO = 2 AND CD_LOGIN = @CD_MATRICULA", new { a.CD_MATRICULA }));
+            a.DS_EMAIL = DS_EMAIL;
+            Banco.executar("UPDATE tb_aluno SET ID_USUARIO = @ID_USUARIO, DS_EMAIL = @DS_EMAIL WHERE ID_ALUNO = @ID_ALUNO", new { a.ID_USUARIO, a.DS_EMAIL, a.ID_ALUNO });
+            if (ID_DISPOSITIVO > 0)
+                new dispositivo(sessao).salvar(new tb_dispositivo { ID_DISPOSITIVO = ID_DISPOSITIVO, ID_ALUNO = a.ID_ALUNO });
+            return a;
         }
     }
 }

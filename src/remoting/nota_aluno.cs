@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using fentera.entity;
-using ralvelin.plataforma.comum.models;
-using fentera.services;
-using fentera.viewmodels;
 
 namespace fentera.remoting
 {
@@ -11,9 +8,12 @@ namespace fentera.remoting
     {
         public nota_aluno(tb_seg_sessao sessao) : base(sessao) { }
 
+        /// <summary>Os boletins do aluno (CGM: a sua matrícula) alterados desde DH_REF.</summary>
         public WISELista<cdb_boletim> listar(int ID_ALUNO, DateTime DH_REF)
         {
-            throw new NotImplementedException();
+            return new WISELista<cdb_boletim>(Banco.consultar<cdb_boletim>(
+                "SELECT b.* FROM cdb_boletim b JOIN tb_aluno a ON a.CD_MATRICULA = b.CGM WHERE a.ID_ALUNO = @ID_ALUNO AND b.DH_ALT > @DH_REF " +
+                "ORDER BY b.BIMESTRE, b.ID_BOLETIM", new { ID_ALUNO, DH_REF }), null);
         }
     }
 }
