@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the portal, starts it with a new database on the test ports below (scripts/start.sh),
-# runs the tests, stops what it started, and ends with the line "N passed, N failed".
+# runs the tests, stops what it started, and ends with the line "N passed, N failed". The served copy
+# (WEBROOT, given to the tests) logs the phone's requests to RUN/log (LOG_NIVEL TUDO, LOG_ERROR).
 set -u
 top=$(cd "$(dirname "$0")/.." && pwd)
 TEST_PORTAL_PORT=${TEST_PORTAL_PORT:-18080} TEST_FASTCGI_PORT=${TEST_FASTCGI_PORT:-19080} TEST_DB_PORT=${TEST_DB_PORT:-13380}
@@ -10,13 +11,14 @@ WEBROOT=$RUN/www
 dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
 RUN=$RUN bash "$top/scripts/stop.sh"
 rm -rf "$RUN" && mkdir -p "$WEBROOT"
-cp -r "$top"/src/portal/{bin,Views,Content,Scripts,Global.asax,Web.config} "$WEBROOT/"
+cp -r "$top"/src/portal/{bin,Views,Content,Scripts,UPLOADFILE,Global.asax,Web.config} "$WEBROOT/"
 sed -i -e "s/key=\"PORTAL_PORT\" value=\"[0-9]*\"/key=\"PORTAL_PORT\" value=\"$TEST_PORTAL_PORT\"/" \
   -e "s/key=\"FASTCGI_PORT\" value=\"[0-9]*\"/key=\"FASTCGI_PORT\" value=\"$TEST_FASTCGI_PORT\"/" \
   -e "s/Port=[0-9]*;/Port=$TEST_DB_PORT;/g" -e "s|key=\"S3Endpoint\" value=\"http://127.0.0.1:[0-9]*/\"|key=\"S3Endpoint\" value=\"http://127.0.0.1:$TEST_S3_PORT/\"|" \
-  -e "s#key=\"PUSH_URL\" value=\"http://127.0.0.1:[0-9]*/\"#key=\"PUSH_URL\" value=\"http://127.0.0.1:$TEST_PUSH_PORT/\"#" "$WEBROOT/Web.config"
+  -e "s#key=\"PUSH_URL\" value=\"http://127.0.0.1:[0-9]*/\"#key=\"PUSH_URL\" value=\"http://127.0.0.1:$TEST_PUSH_PORT/\"#" \
+  -e "s#key=\"LOG_NIVEL\" value=\"[^\"]*\"#key=\"LOG_NIVEL\" value=\"TUDO\"#" -e "s#key=\"LOG_ERROR\" value=\"[^\"]*\"#key=\"LOG_ERROR\" value=\"$RUN/log\"#" "$WEBROOT/Web.config"
 if WEBROOT=$WEBROOT RUN=$RUN bash "$top/scripts/start.sh"; then
-  out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ PUSH_URL=http://127.0.0.1:$TEST_PUSH_PORT/ dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
+  out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ PUSH_URL=http://127.0.0.1:$TEST_PUSH_PORT/ WEBROOT=$WEBROOT dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
   rc=$?
 else
   out="the portal did not start"; rc=1
