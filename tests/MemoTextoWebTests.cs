@@ -40,23 +40,17 @@ namespace fentera.tests
             return Telefone("memo_class_text_qrcode", device, aluno, "qrcode", qrcode, "texto", texto);
         }
 
-        /// <summary>
-        /// The phone's answer carries the web text; while the lists that apiremoto's getUpdates adds to every
-        /// answer are not yet implemented (the phone interface's own issue), the answer is their 206 error
-        /// after the service has run.
-        /// </summary>
+        /// <summary>The phone's answer carries the web text, with the updates that apiremoto adds to every answer.</summary>
         static void LeTextoDaWeb(string device, string aluno, string esperado)
         {
             JObject j = Telefone("memo_class_text_getwebtext", device, aluno);
-            if ((int)j["ID_ERROR"] == 0)
-                Assert.Equal(esperado, (string)j["DS_TEXTO_LIVRE"]);
-            else
-                Assert.Equal("The method or operation is not implemented.", (string)j["DS_ERROR"]);
+            Aceito(j);
+            Assert.Equal(esperado, (string)j["DS_TEXTO_LIVRE"]);
         }
 
         static void Aceito(JObject j)
         {
-            Assert.True((int)j["ID_ERROR"] == 0 || (string)j["DS_ERROR"] == "The method or operation is not implemented.", (string)j["DS_ERROR"]);
+            Assert.True((int)j["ID_ERROR"] == 0, (string)j["DS_ERROR"]);
         }
 
         [Fact]
