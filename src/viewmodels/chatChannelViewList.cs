@@ -14,6 +14,7 @@ namespace fentera.viewmodels
         public string DISPLAY_NAME { get; set; }
         public long ID_RECEPTOR { get; set; }
         public Boolean IS_GROUP { get; set; }
+        public string LAST_MESSAGE { get; set; }
     }
     public class messageDetail
     {
