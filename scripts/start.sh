@@ -2,7 +2,8 @@
 # Builds and starts the portal on 127.0.0.1: a private MariaDB (loading db/ when its database is
 # missing), fastcgi-mono-server4 and nginx, with the ports of the web root's Web.config
 # (PORTAL_PORT, FASTCGI_PORT and the connection strings' Port), s3rver on the port of S3Endpoint and
-# the phone push stand-in on the port of PUSH_URL. scripts/stop.sh stops them.
+# the phone push stand-in on the port of PUSH_URL and the meeting service's stand-in on the port of
+# ZOOM_API_URL. scripts/stop.sh stops them.
 # WEBROOT (default src/portal) and RUN (the run folder, default run/portal) may be given; the Web.config
 # of another WEBROOT (a copy, as scripts/test.sh makes) gets RUN/mail as its mail pickup folder.
 set -eu
@@ -13,7 +14,7 @@ config="$WEBROOT/Web.config"
 setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"]*\)\".*/\1/p" "$config" | head -1; }
 connection() { sed -n "s/.*name=\"fentera\".*[;\"]$1=\([^;\"]*\).*/\1/p" "$config" | head -1; }
 PORT=$(setting PORTAL_PORT); FCGI=$(setting FASTCGI_PORT)
-PUSH=$(setting PUSH_URL | sed -E 's#.*:([0-9]+)/?.*#\1#'); DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection Password)
+PUSH=$(setting PUSH_URL | sed -E 's#.*:([0-9]+)/?.*#\1#'); ZOOM=$(setting ZOOM_API_URL | sed -E 's#.*:([0-9]+)/?.*#\1#'); DBPORT=$(connection Port); DBUSER=$(connection 'User ID'); DBPASS=$(connection Password)
 
 if [ "$WEBROOT" = "$top/src/portal" ]; then
   dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; exit 1; }
@@ -49,6 +50,8 @@ done
 
 # The phone push stand-in.
 nohup node "$top/stubs/push.js" "$PUSH" > "$RUN/log/push.log" 2>&1 & echo $! > "$RUN/push.pid"
+# The meeting service's stand-in.
+nohup node "$top/stubs/meeting.js" "$ZOOM" "$(setting ZOOM_SECRET_KEY)" > "$RUN/log/meeting.log" 2>&1 & echo $! > "$RUN/meeting.pid"
 
 # fastcgi-mono-server4 runs the application; nginx answers the browser.
 (cd "$RUN"; MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \

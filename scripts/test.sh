@@ -5,7 +5,7 @@
 set -u
 top=$(cd "$(dirname "$0")/.." && pwd)
 TEST_PORTAL_PORT=${TEST_PORTAL_PORT:-18080} TEST_FASTCGI_PORT=${TEST_FASTCGI_PORT:-19080} TEST_DB_PORT=${TEST_DB_PORT:-13380}
-TEST_S3_PORT=${TEST_S3_PORT:-14569} TEST_PUSH_PORT=${TEST_PUSH_PORT:-19180}
+TEST_S3_PORT=${TEST_S3_PORT:-14569} TEST_PUSH_PORT=${TEST_PUSH_PORT:-19180} TEST_ZOOM_PORT=${TEST_ZOOM_PORT:-19170}
 RUN=$top/run/test
 WEBROOT=$RUN/www
 dotnet build "$top/src/portal/fentera.portal.csproj" -nologo -v q >/dev/null || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
@@ -16,9 +16,10 @@ sed -i -e "s/key=\"PORTAL_PORT\" value=\"[0-9]*\"/key=\"PORTAL_PORT\" value=\"$T
   -e "s/key=\"FASTCGI_PORT\" value=\"[0-9]*\"/key=\"FASTCGI_PORT\" value=\"$TEST_FASTCGI_PORT\"/" \
   -e "s/Port=[0-9]*;/Port=$TEST_DB_PORT;/g" -e "s|key=\"S3Endpoint\" value=\"http://127.0.0.1:[0-9]*/\"|key=\"S3Endpoint\" value=\"http://127.0.0.1:$TEST_S3_PORT/\"|" \
   -e "s#key=\"PUSH_URL\" value=\"http://127.0.0.1:[0-9]*/\"#key=\"PUSH_URL\" value=\"http://127.0.0.1:$TEST_PUSH_PORT/\"#" \
+  -e "s#key=\"ZOOM_API_URL\" value=\"http://127.0.0.1:[0-9]*/#key=\"ZOOM_API_URL\" value=\"http://127.0.0.1:$TEST_ZOOM_PORT/#" \
   -e "s#key=\"LOG_NIVEL\" value=\"[^\"]*\"#key=\"LOG_NIVEL\" value=\"TUDO\"#" -e "s#key=\"LOG_ERROR\" value=\"[^\"]*\"#key=\"LOG_ERROR\" value=\"$RUN/log\"#" "$WEBROOT/Web.config"
 if WEBROOT=$WEBROOT RUN=$RUN bash "$top/scripts/start.sh"; then
-  out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ PUSH_URL=http://127.0.0.1:$TEST_PUSH_PORT/ WEBROOT=$WEBROOT dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
+  out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ PUSH_URL=http://127.0.0.1:$TEST_PUSH_PORT/ ZOOM_URL=http://127.0.0.1:$TEST_ZOOM_PORT/ WEBROOT=$WEBROOT dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
   rc=$?
 else
   out="the portal did not start"; rc=1
