@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using fentera.services;
 
 namespace fentera.entity
 {
@@ -22,5 +24,8 @@ namespace fentera.entity
         public int recurrence_tipo { get; set; }
         public string timezone { get; set; }
         public string weekly_day { get; set; }
+        public string iniciar_url { get; set; }
+        public string juntar_url { get; set; }
+        public List<ZoomOccurrence> ocorrencias { get; set; }
     }
 }

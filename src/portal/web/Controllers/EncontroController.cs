@@ -205,7 +205,7 @@ namespace fentera.portal.web.Controllers
         private IRestResponse get_user(string token, string email)
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            var client = new RestClient("https://api.zoom.us/v2/users/" + email + "? login_type=100");
+            var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "users/" + email + "? login_type=100");
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", "Bearer " + token);
             IRestResponse response = client.Execute(request);
@@ -214,7 +214,7 @@ namespace fentera.portal.web.Controllers
         private IRestResponse create_meeting(string token, EncontroDetalhe model, string user_id)
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            var client = new RestClient("https://api.zoom.us/v2/users/" + user_id + "/meetings");
+            var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "users/" + user_id + "/meetings");
             var request = new RestRequest(Method.POST);
             request.AddHeader("authorization", "Bearer " + token);
             request.AddHeader("content-type", "application/json");
@@ -370,7 +370,7 @@ namespace fentera.portal.web.Controllers
         {
             var token = GenerateJSONWebToken();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            var client = new RestClient("https://api.zoom.us/v2/meetings/" + id_meeting);
+            var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "meetings/" + id_meeting);
             var request = new RestRequest(Method.DELETE);
             request.AddHeader("authorization", "Bearer " + token);
             IRestResponse response = client.Execute(request);
@@ -384,7 +384,7 @@ namespace fentera.portal.web.Controllers
         private IRestResponse update_meeting(string token, EncontroDetalhe model)
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            var client = new RestClient("https://api.zoom.us/v2/meetings/" + model.id_zoom);
+            var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "meetings/" + model.id_zoom);
             var request = new RestRequest(Method.PATCH);
             request.AddHeader("authorization", "Bearer " + token);
             request.AddHeader("content-type", "application/json");
@@ -489,7 +489,7 @@ namespace fentera.portal.web.Controllers
         }
         private IRestResponse get_meeting(string token, string id_zoom)
         {
-            var client = new RestClient("https://api.zoom.us/v2/meetings/" + id_zoom);
+            var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "meetings/" + id_zoom);
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", "Bearer " + token);
             IRestResponse response = client.Execute(request);
