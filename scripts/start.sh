@@ -50,8 +50,8 @@ done
 
 # The phone push stand-in.
 nohup node "$top/stubs/push.js" "$PUSH" > "$RUN/log/push.log" 2>&1 & echo $! > "$RUN/push.pid"
-# The meeting service's stand-in.
-nohup node "$top/stubs/meeting.js" "$ZOOM" "$(setting ZOOM_SECRET_KEY)" > "$RUN/log/meeting.log" 2>&1 & echo $! > "$RUN/meeting.pid"
+# The meeting service's stand-in, its meetings kept in RUN/meetings.json.
+nohup node "$top/stubs/meeting.js" "$ZOOM" "$(setting ZOOM_SECRET_KEY)" "$RUN/meetings.json" > "$RUN/log/meeting.log" 2>&1 & echo $! > "$RUN/meeting.pid"
 
 # fastcgi-mono-server4 runs the application; nginx answers the browser.
 (cd "$RUN"; MONO_IOMAP=all TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$WEBROOT" \

@@ -17,7 +17,8 @@ sed -i -e "s/key=\"PORTAL_PORT\" value=\"[0-9]*\"/key=\"PORTAL_PORT\" value=\"$T
   -e "s/Port=[0-9]*;/Port=$TEST_DB_PORT;/g" -e "s|key=\"S3Endpoint\" value=\"http://127.0.0.1:[0-9]*/\"|key=\"S3Endpoint\" value=\"http://127.0.0.1:$TEST_S3_PORT/\"|" \
   -e "s#key=\"PUSH_URL\" value=\"http://127.0.0.1:[0-9]*/\"#key=\"PUSH_URL\" value=\"http://127.0.0.1:$TEST_PUSH_PORT/\"#" \
   -e "s#key=\"ZOOM_API_URL\" value=\"http://127.0.0.1:[0-9]*/#key=\"ZOOM_API_URL\" value=\"http://127.0.0.1:$TEST_ZOOM_PORT/#" \
-  -e "s#key=\"LOG_NIVEL\" value=\"[^\"]*\"#key=\"LOG_NIVEL\" value=\"TUDO\"#" -e "s#key=\"LOG_ERROR\" value=\"[^\"]*\"#key=\"LOG_ERROR\" value=\"$RUN/log\"#" "$WEBROOT/Web.config"
+  -e "s#key=\"LOG_NIVEL\" value=\"[^\"]*\"#key=\"LOG_NIVEL\" value=\"TUDO\"#" -e "s#key=\"LOG_ERROR\" value=\"[^\"]*\"#key=\"LOG_ERROR\" value=\"$RUN/log\"#" \
+  -e "s#key=\"pubnubHistoryFile\" value=\"[^\"]*\"#key=\"pubnubHistoryFile\" value=\"$RUN/chat.json\"#" "$WEBROOT/Web.config"
 if WEBROOT=$WEBROOT RUN=$RUN bash "$top/scripts/start.sh"; then
   out=$(PORTAL_URL=http://127.0.0.1:$TEST_PORTAL_PORT/ PUSH_URL=http://127.0.0.1:$TEST_PUSH_PORT/ ZOOM_URL=http://127.0.0.1:$TEST_ZOOM_PORT/ WEBROOT=$WEBROOT dotnet test "$top/tests/fentera.tests.csproj" -nologo 2>&1)
   rc=$?

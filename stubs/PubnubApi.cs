@@ -1,10 +1,13 @@
-// Stand-in for the PubNub C# SDK, PubnubApi (not served here): the chat's channels are kept in this process.
+// Stand-in for the PubNub C# SDK, PubnubApi (not served here): the chat's channels are kept in this process,
+// their messages also in the file of the setting pubnubHistoryFile (relative to the web root), read at first use.
 // Publish stores a message (as JSON) under a timetoken and hands it to the listeners of the Pubnub
 // instances subscribed to that channel; History returns the last messages of a channel; DeleteMessages
 // removes messages in a timetoken range. Channels are separate per subscribe key, as with the real
 // service. Own small code, written from the portal's callers.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -287,21 +290,54 @@ namespace PubnubApi
     internal static class ChannelStore
     {
         internal static readonly object Sync = new object();
-        private static readonly Dictionary<string, List<KeyValuePair<long, JToken>>> Messages = new Dictionary<string, List<KeyValuePair<long, JToken>>>();
+        private static Dictionary<string, List<KeyValuePair<long, JToken>>> _messages;
         private static readonly Dictionary<string, List<WeakReference<Pubnub>>> Subscribed = new Dictionary<string, List<WeakReference<Pubnub>>>();
         private static readonly long EpochTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
         private static long _lastTimetoken;
+
+        private static string FilePath()
+        {
+            string file = ConfigurationManager.AppSettings["pubnubHistoryFile"];
+            return string.IsNullOrEmpty(file) ? null : Path.GetFullPath(Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? "", file));
+        }
+
+        /// <summary>The stored messages by channel; read from the file at first use (guarded by Sync).</summary>
+        private static Dictionary<string, List<KeyValuePair<long, JToken>>> Messages
+        {
+            get
+            {
+                if (_messages != null) return _messages;
+                _messages = new Dictionary<string, List<KeyValuePair<long, JToken>>>();
+                string file = FilePath();
+                if (file == null || !File.Exists(file)) return _messages;
+                foreach (var channel in JObject.Parse(File.ReadAllText(file)).Properties())
+                    _messages[channel.Name] = channel.Value.Select(m => new KeyValuePair<long, JToken>((long)m["t"], m["m"])).ToList();
+                _lastTimetoken = _messages.Values.SelectMany(l => l).Select(m => m.Key).DefaultIfEmpty().Max();
+                return _messages;
+            }
+        }
+
+        private static void Save()
+        {
+            string file = FilePath();
+            if (file == null) return;
+            var store = new JObject();
+            foreach (var channel in _messages)
+                store[channel.Key] = new JArray(channel.Value.Select(m => new JObject { ["t"] = m.Key, ["m"] = m.Value }));
+            File.WriteAllText(file, store.ToString(Formatting.None));
+        }
 
         /// <summary>Stores the message; its timetoken counts 100 ns units since 1970 and grows strictly.</summary>
         public static long Append(string key, JToken message)
         {
             lock (Sync)
             {
-                long timetoken = Math.Max(DateTime.UtcNow.Ticks - EpochTicks, _lastTimetoken + 1);
-                _lastTimetoken = timetoken;
                 List<KeyValuePair<long, JToken>> list;
                 if (!Messages.TryGetValue(key, out list)) Messages[key] = list = new List<KeyValuePair<long, JToken>>();
+                long timetoken = Math.Max(DateTime.UtcNow.Ticks - EpochTicks, _lastTimetoken + 1);
+                _lastTimetoken = timetoken;
                 list.Add(new KeyValuePair<long, JToken>(timetoken, message));
+                Save();
                 return timetoken;
             }
         }
@@ -322,6 +358,7 @@ namespace PubnubApi
             {
                 List<KeyValuePair<long, JToken>> list;
                 if (Messages.TryGetValue(key, out list)) list.RemoveAll(m => m.Key >= low && m.Key <= high);
+                Save();
             }
         }
 

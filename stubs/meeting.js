@@ -10,15 +10,18 @@
 // Times are the meeting's wall-clock times as sent (yyyy-MM-ddTHH:mm:ss). A recurrence {type, repeat_interval, end_date_time}
 // repeats daily (type 1), weekly (2, on weekly_days "1".."7" = Sunday..Saturday, comma separated; else the start's day) or
 // monthly (3, on monthly_day), every repeat_interval days, weeks or months, from the start up to the day of end_date_time.
-// Its users and the meetings it starts with are read from stubs/meeting.json; the rest is kept in memory.
-// Usage: node stubs/meeting.js <port> <secret>   (listens on 127.0.0.1)
+// Its users are read from stubs/meeting.json. Its meetings and last id are kept in the file given (the start script
+// hands it RUN/meetings.json) and read from it at start; the meetings of stubs/meeting.json are the first state without it.
+// Usage: node stubs/meeting.js <port> <secret> [file]   (listens on 127.0.0.1)
 'use strict';
 const http = require('http');
 const crypto = require('crypto');
 const porta = Number(process.argv[2] || 9170);
 const segredo = process.argv[3] || '';
+const arquivo = process.argv[4];
 const base = 'http://127.0.0.1:' + porta;
-const dados = JSON.parse(require('fs').readFileSync(require('path').join(__dirname, 'meeting.json'), 'utf8'));
+const fs = require('fs');
+const dados = JSON.parse(fs.readFileSync(require('path').join(__dirname, 'meeting.json'), 'utf8'));
 const reunioes = new Map();
 let ultimo = 81000000000;
 
@@ -55,7 +58,13 @@ function guardar(m) {
     m.created_at = m.created_at || new Date().toISOString().slice(0, 19) + 'Z';
     reunioes.set(String(m.id), m);
 }
-dados.meetings.forEach(function (m) { agendar(m); guardar(m); });
+const salvo = arquivo && fs.existsSync(arquivo) ? JSON.parse(fs.readFileSync(arquivo, 'utf8')) : null;
+if (salvo) { ultimo = salvo.ultimo; salvo.meetings.forEach(function (m) { reunioes.set(String(m.id), m); }); }
+else dados.meetings.forEach(function (m) { agendar(m); guardar(m); });
+
+function gravar() {
+    if (arquivo) fs.writeFileSync(arquivo, JSON.stringify({ ultimo: ultimo, meetings: Array.from(reunioes.values()) }));
+}
 
 function usuario(chave) {
     chave = decodeURIComponent(chave).toLowerCase();
@@ -97,6 +106,7 @@ http.createServer(function (req, res) {
             const erro = agendar(m);
             if (erro) return responder(400, { code: 300, message: erro });
             guardar(m);
+            gravar();
             return responder(201, m);
         }
         p = /^\/v2\/meetings\/([^/]+)$/.exec(caminho);
@@ -104,7 +114,7 @@ http.createServer(function (req, res) {
         if (!p) return responder(404, { code: 404, message: 'Not found' });
         if (!m) return responder(404, { code: 3001, message: 'Meeting does not exist: ' + p[1] + '.' });
         if (req.method === 'GET') return responder(200, m);
-        if (req.method === 'DELETE') { reunioes.delete(p[1]); return responder(204); }
+        if (req.method === 'DELETE') { reunioes.delete(p[1]); gravar(); return responder(204); }
         if (req.method !== 'PATCH') return responder(404, { code: 404, message: 'Not found' });
         const novo = Object.assign({}, m);
         ['topic', 'type', 'start_time', 'duration', 'timezone', 'agenda', 'recurrence', 'settings'].forEach(function (c) {
@@ -113,6 +123,7 @@ http.createServer(function (req, res) {
         const erro = agendar(novo);
         if (erro) return responder(400, { code: 300, message: erro });
         reunioes.set(p[1], novo);
+        gravar();
         responder(204);
     });
 }).listen(porta, '127.0.0.1');

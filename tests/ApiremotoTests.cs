@@ -260,7 +260,9 @@ namespace fentera.tests
             JObject ajuste = JObject.Parse(new Portal().Get("apiremoto/ajuste_dbsite"));
             Assert.Equal("ok", (string)ajuste["ret"]);
             Assert.True((int)ajuste["qte"] >= 1);
-            Assert.Equal("My school", (string)Item(Atualizacoes(), "MC_TEXTO", "ID_TEXTO", 2)["DS_TITULO_PT"]);
+            JObject j = Atualizacoes();
+            Assert.Equal("My school", (string)Item(j, "MC_TEXTO", "ID_TEXTO", 2)["DS_TITULO_PT"]);
+            Assert.Equal(new[] { 1, 2, 3 }, new[] { 1, 2, 3 }.Select(t => (int)Item(j, "MC_TEXTO", "ID_TEXTO", t)["ID_SEQ"]));
         }
     }
 }

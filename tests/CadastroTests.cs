@@ -65,13 +65,15 @@ namespace fentera.tests
         }
 
         [Fact]
-        public void ASavedUserReadsBackInItsDetailWithItsPermissionRows()
+        public void ASavedUserReadsBackInItsDetailWithItsPermissionRowsAndAnInactiveOneCannotSignIn()
         {
             var p = Portal.Admin();
             Assert.Contains("action=\"/acesso/usuario_salvar\"", p.Post("acesso/usuario_detalhe"));
             string id = NovoUsuario(p, "salvo1");
             p.Post("acesso/usuario_salvar", "seg_usuario.ID_USUARIO", id, "seg_usuario.CD_LOGIN", "salvo1", "seg_usuario.DS_NOME", "Outro nome",
-                "seg_usuario.DS_EMAIL", "outro@teste", "seg_usuario.ID_SITUACAO", "2");
+                "seg_usuario.DS_EMAIL", "outro@teste", "seg_usuario.ID_SITUACAO", "2", "seg_usuario.FL_ATIVO", "false");
+            Assert.Equal("Usuário inativo", new Portal().Entrar("1", "salvo1", "x"));
+            Assert.Equal("Usuário inativo", (string)new Portal().Json("apiremoto/login", "iddevice", "1", "user", "1.salvo1", "passwd", "x", "dtref", "0")["DS_ERROR"]);
             string html = p.Post("acesso/usuario_detalhe", "ID_USUARIO", id);
             Assert.Equal("Outro nome", Campo(html, "seg_usuario.DS_NOME"));
             Assert.Equal("outro@teste", Campo(html, "seg_usuario.DS_EMAIL"));

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -207,8 +209,9 @@ namespace fentera.tests
         }
 
         [Fact]
-        public void EventsAreFilteredWithCookiesAndShowTheSubscribedStudents()
+        public void EventsAreFilteredWithCookiesAndShowTheSubscribedStudentsAndOneWithoutADateIsRefused()
         {
+            Assert.Equal(HttpStatusCode.InternalServerError, p.Send(HttpMethod.Post, "acesso/evento_salvar", "evento.DS_TITULO", "Sem data " + g, "evento.DT_EVENTO", "").StatusCode);
             string id = Id(p.Post("acesso/evento_salvar", "evento.DS_TITULO", "Festa " + g, "evento.DT_EVENTO", "2032-04-10", "evento.HR_EVENTO", "19:30",
                 "evento.ID_NIVEL", "0", "evento.FL_SITUACAO", "1"), "evento.ID_EVENTO");
             Fone("EVT", id, "2", "100");

@@ -50,6 +50,8 @@ namespace fentera.tests
             Assert.Contains("data-post=\"/memoclass/mensagens_professor\" data-params=\"ProfessorId=1\"", index);
             Assert.Contains("data-post=\"/memoclass/mytext_listar\"", index);
             var admin = Portal.Admin();
+            Assert.DoesNotContain("memoclass/turmas_listar", admin.Get("acesso/entrar"));
+            Assert.DoesNotContain("memoclass/mensagens_professor", admin.Post("memoclass/Index"));
             admin.Post("acesso/usuario_impersonate_ir", "ID_USUARIO", "3");
             Assert.Contains("data-post=\"/memoclass/turmas_listar\" data-params=\"ProfessorId=1\"", admin.Get("acesso/entrar"));
             Assert.Contains(">Turma A</a>", admin.Post("memoclass/turmas_listar", "ProfessorId", "1"));

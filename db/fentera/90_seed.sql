@@ -21,8 +21,8 @@ INSERT INTO tb_seg_menu (ID_MENU, DS_MENU, DS_LINK, ID_PERMISSAO, NR_ORDEM) VALU
   (4003, 'Recording', 'memoclass/recording_listar', 1, 42),
   (4004, 'Manutenção de exercícios', 'memoclass/manutencao_exercicio_listar_niveis', 1, 43),
   (4005, 'Pacotes de exercícios', 'memoclass/pacote_exercicio_listar', 1, 44),
-  (4006, 'Minhas turmas', 'memoclass/turmas_listar', 1, 45),
-  (4007, 'Mensagens dos alunos', 'memoclass/mensagens_professor', 1, 46),
+  (4006, 'Minhas turmas', 'memoclass/turmas_listar', 1015, 45),
+  (4007, 'Mensagens dos alunos', 'memoclass/mensagens_professor', 1015, 46),
   (4008, 'Processos', 'memoclass/processos', 1, 47),
   (5001, 'Vídeos', 'video/video_listar', 1, 50),
   (5002, 'Enviar vídeo', 'video/Video_upload', 1, 51),
@@ -34,4 +34,4 @@ INSERT INTO tb_seg_usuario (ID_USUARIO, ID_DOMINIO, CD_LOGIN, DS_NOME, DS_EMAIL,
   (2, 0, 'BFNDFDKJECHDHBMA', 'Anônimo', NULL, '1');
 
 INSERT INTO tb_seg_usuario_permissao (ID_USUARIO, ID_PERMISSAO, NR_ACAO)
-SELECT 1, ID_PERMISSAO, 63 FROM tb_seg_permissao;
+SELECT 1, ID_PERMISSAO, 63 FROM tb_seg_permissao WHERE ID_PERMISSAO <> 1015;

@@ -13,7 +13,7 @@ INSERT INTO tb_seg_usuario (ID_USUARIO, ID_DOMINIO, CD_LOGIN, DS_NOME, DS_EMAIL,
   (4, 2, '1001', 'Ana Aluna', 'ana@localhost', 'SENHA1'),
   (5, 2, '1002', 'Bruno Aluno', 'bruno@localhost', 'SENHA2');
 
-INSERT INTO tb_seg_usuario_permissao (ID_USUARIO, ID_PERMISSAO, NR_ACAO) VALUES (3, 1, 7);
+INSERT INTO tb_seg_usuario_permissao (ID_USUARIO, ID_PERMISSAO, NR_ACAO) VALUES (3, 1, 7), (3, 1015, 1);
 
 INSERT INTO tb_professor (ID_PROFESSOR, ID_USUARIO, DS_NOME, DS_EMAIL) VALUES (1, 3, 'Paula Professora', 'paula@localhost');
 

@@ -1,7 +1,7 @@
 -- The phone interface: Ana's grade report (CGM 1001), and Elisa (student 10, user domain 2 '1010', password
 -- SENHA10) in Turma C (class 103, level Basic 1) with her own memo class: text 1, recording 1 and package 1
--- (exercises 1 and 2 pending) released to her; text 2 and the checkpoint package 10 released to her class but
--- not yet to her (the automatic processes do it).
+-- (exercises 1 and 2 pending) released to her; texts 2 and 3 and the checkpoint package 10 released to her class
+-- but not yet to her (the automatic processes do it).
 
 INSERT INTO cdb_boletim (CGM, UNIDADE, PERFIL, BIMESTRE, NIVEL, TURMA, CURSO, DS_TURMA, FLAG2, TIPO, DS_DATA, OBSERVACAO,
   MEDIAESCRITA1, MEDIAESCRITA2, MEDIAESCRITAF, TESTEORAL1, TESTEORAL2, TESTEORALF, TESTEESCRITO1, TESTEESCRITO2, TESTEESCRITOF,
@@ -20,7 +20,10 @@ INSERT INTO tb_turma (CODIGO, DESCRICAO, NIVEL_CODIGO, ID_PROFESSOR) VALUES (103
 INSERT INTO tb_aluno (ID_ALUNO, ID_USUARIO, CD_MATRICULA, DS_SENHA_MATRICULA, DS_NOME, DS_EMAIL, ACCESS_TURMA, FL_TIPOMATRICULA, ID_CURSO, PEC) VALUES
   (10, 10, '1010', 'M1010', 'Elisa Aluna', 'elisa@localhost', 103, 1, 1, 'REG');
 
-INSERT INTO tb_mytext_turma (ID_MEMO_TEXTO, CODIGO_TURMA) VALUES (1, 103), (2, 103);
+INSERT INTO tb_mytext (ID_MEMO_TEXTO, ID_NIVEL, DS_TITULO, DS_INTRO, DS_TEXTO) VALUES
+  (3, 1, 'My town', 'Write about your town.', 'Describe the streets and places of your town.');
+
+INSERT INTO tb_mytext_turma (ID_MEMO_TEXTO, CODIGO_TURMA) VALUES (1, 103), (2, 103), (3, 103);
 
 INSERT INTO tb_memo_textos_aluno (ID_ALUNO, ID_MEMO_TEXTO, ID_TURMA, ID_NIVEL, NIVEL, ID_SEQ, DS_TITULO, DS_INTRO, DS_TEXTO) VALUES
   (10, 1, 103, 1, 'Basic 1', 1, 'My family', 'Write about your family.', '');

@@ -39,7 +39,7 @@ namespace fentera.remoting
                 new { sessao.ID_USUARIO });
         }
 
-        /// <summary>O usuário de "dominio.login"; um login sem domínio é procurado só pelo login.</summary>
+        /// <summary>O usuário ativo de "dominio.login"; um login sem domínio é procurado só pelo login.</summary>
         static tb_seg_usuario buscar(string usuario)
         {
             int p = usuario.IndexOf('.');
@@ -49,6 +49,8 @@ namespace fentera.remoting
             tb_seg_usuario u = filtro.getFirst();
             if (u == null)
                 throw new Exception("Usuário não encontrado");
+            if (u.FL_ATIVO == false)
+                throw new Exception("Usuário inativo");
             return u;
         }
 
