@@ -295,6 +295,9 @@ namespace PubnubApi
         private static readonly long EpochTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
         private static long _lastTimetoken;
 
+        /// <summary>The file of the setting pubnubHistoryFile, relative to the web root; null when it is not set.</summary>
+        private static readonly string StoreFile = FilePath();
+
         private static string FilePath()
         {
             string file = ConfigurationManager.AppSettings["pubnubHistoryFile"];
@@ -308,9 +311,8 @@ namespace PubnubApi
             {
                 if (_messages != null) return _messages;
                 _messages = new Dictionary<string, List<KeyValuePair<long, JToken>>>();
-                string file = FilePath();
-                if (file == null || !File.Exists(file)) return _messages;
-                foreach (var channel in JObject.Parse(File.ReadAllText(file)).Properties())
+                if (StoreFile == null || !File.Exists(StoreFile)) return _messages;
+                foreach (var channel in JObject.Parse(File.ReadAllText(StoreFile)).Properties())
                     _messages[channel.Name] = channel.Value.Select(m => new KeyValuePair<long, JToken>((long)m["t"], m["m"])).ToList();
                 _lastTimetoken = _messages.Values.SelectMany(l => l).Select(m => m.Key).DefaultIfEmpty().Max();
                 return _messages;
@@ -319,12 +321,11 @@ namespace PubnubApi
 
         private static void Save()
         {
-            string file = FilePath();
-            if (file == null) return;
+            if (StoreFile == null) return;
             var store = new JObject();
             foreach (var channel in _messages)
                 store[channel.Key] = new JArray(channel.Value.Select(m => new JObject { ["t"] = m.Key, ["m"] = m.Value }));
-            File.WriteAllText(file, store.ToString(Formatting.None));
+            File.WriteAllText(StoreFile, store.ToString(Formatting.None));
         }
 
         /// <summary>Stores the message; its timetoken counts 100 ns units since 1970 and grows strictly.</summary>
