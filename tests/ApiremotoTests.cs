@@ -169,6 +169,8 @@ namespace fentera.tests
                 "evento.ID_NIVEL", "0", "evento.FL_SITUACAO", "1"), "evento.ID_EVENTO");
             admin.Post("acesso/calendario_salvar", "calendario.NR_DIA", "20", "calendario.NR_MES", "3", "calendario.NR_ANO", "2033",
                 "calendario.DS_EVENTO", "Prova " + g, "calendario.CD_TIPO", "3", "calendario.ID_ALUNO", "10", "calendario.ID_SITUACAO", "1");
+            Assert.Equal("Aluno não encontrado", (string)Fone("inscr_cancela_event", "iddevice", "1", "aluno_id", "10", "tipo", "I", "evento_id", id, "dtref", "0")["DS_ERROR"]);
+            Assert.Null(Item(Atualizacoes(), "EVENT_INSCR", "id", id));
             Func<string, int> evt = v => (int)Item(Elisa("logmessage", "msg", Registro("EVT", id, "10", v)), "EVENT_INSCR", "id", id)["situacao"];
             Assert.Equal(100, evt("100"));
             Assert.Equal(0, evt("0"));
@@ -223,6 +225,8 @@ namespace fentera.tests
         {
             JObject j = Elisa("memo_class_record_send_message", "rec_id", "1", "anexo_tp", "0", "message", "Is it right? " + g);
             Assert.Equal(1, (int)Item(j, "MC_REC_MSG", "DS_TEXTO_PT", "Is it right? " + g)["ID_REC"]);
+            j = Elisa("memo_class_record_send_message", "rec_id", "1", "anexo_tp", "1", "message", "anexo " + g);
+            Assert.Equal(1, (int)Item(j, "MC_REC_MSG", "DS_TEXTO_PT", "anexo " + g)["TP_ANEXO"]);
             var audio = new byte[] { 73, 68, 51, 4, 0, 1, 2 };
             string ret = new Portal().PostArquivo("apiremoto/uploadfile", "resposta_" + g + ".mp3", audio, "iddevice", "5", "aluno_id", "10", "record_id", "1");
             Assert.Equal(1, (int)JObject.Parse(ret)["ret"]);

@@ -31,11 +31,11 @@ namespace fentera.tests
             return DateTime.Now.AddMinutes(minutos).ToString("yyyy-MM-ddTHH:mm");
         }
 
-        /// <summary>A logmessage request of the phone with one record (|time|type|len|value... five values).</summary>
-        static void Fone(string tipo, params string[] v)
+        /// <summary>A logmessage request of a phone with one record (|time|type|len|value... five values).</summary>
+        static void Fone(string device, string tipo, params string[] v)
         {
             string msg = "|1|" + tipo + string.Concat(v.Concat(Enumerable.Repeat("", 5 - v.Length)).Select(x => "|" + x.Length + "|" + x));
-            Assert.Equal(0, (int)new Portal().Json("apiremoto/logmessage", "iddevice", "1", "msg", msg)["ID_ERROR"]);
+            Assert.Equal(0, (int)new Portal().Json("apiremoto/logmessage", "iddevice", device, "msg", msg)["ID_ERROR"]);
         }
 
         string Notificacao(string titulo)
@@ -129,7 +129,7 @@ namespace fentera.tests
         public void ADueNotificationIsPushedOnceToTheStudentsPhoneAndALaterOneIsNot()
         {
             string token = "tok-" + g, depois = Notificacao("Depois " + g), agora = Notificacao("Agora " + g);
-            Fone("FCM", "1", token);
+            Fone("1", "FCM", "1", token);
             Enviar(depois, "1", 60 * 24);
             Enviar(agora, "1", -1);
             Assert.Equal(1, (int)JObject.Parse(p.Get("apiremoto/sendpush_nadata"))["qte"]);
@@ -149,8 +149,8 @@ namespace fentera.tests
             string id = Notificacao("Relatorio " + g);
             Enviar(id, "2,3", -1);
             p.Get("apiremoto/sendpush_nadata");
-            Fone("NFY", "2", id);
-            Fone("MSG", "2", id, "Ciente", "0");
+            Fone("2", "NFY", "2", id);
+            Fone("2", "MSG", "2", id, "Ciente", "0");
             Assert.Contains("id=" + id + "\" data-target=\"conteudo\">" + id + " - Relatorio " + g + "</a></td><td>2</td><td>2</td><td>1</td><td>1</td>",
                 Junto(p.Post("acesso/notificacao_relatorio")));
             Assert.Contains("data-params=\"id=" + id + "\"", p.Post("acesso/notificacao_relatoriopartial", "notificacao.DS_TITULO_PT", "Relatorio " + g));
@@ -163,7 +163,7 @@ namespace fentera.tests
         public void StudentsMessagesAreListedFilteredAndAnswered()
         {
             string id = Notificacao("Conversa " + g);
-            Fone("MSG", "3", id, "Pergunta " + g, "0");
+            Fone("3", "MSG", "3", id, "Pergunta " + g, "0");
             Assert.Contains("Pergunta " + g, p.Post("acesso/notifica_msg_listar"));
             Assert.Contains("Pergunta " + g, p.Post("acesso/notifica_msg_listarpartial", "notifica_msg.DS_NOME", "Carla"));
             Assert.DoesNotContain("Pergunta " + g, p.Post("acesso/notifica_msg_listarpartial", "notifica_msg.DS_NOME", "Bruno"));
@@ -214,16 +214,16 @@ namespace fentera.tests
             Assert.Equal(HttpStatusCode.InternalServerError, p.Send(HttpMethod.Post, "acesso/evento_salvar", "evento.DS_TITULO", "Sem data " + g, "evento.DT_EVENTO", "").StatusCode);
             string id = Id(p.Post("acesso/evento_salvar", "evento.DS_TITULO", "Festa " + g, "evento.DT_EVENTO", "2032-04-10", "evento.HR_EVENTO", "19:30",
                 "evento.ID_NIVEL", "0", "evento.FL_SITUACAO", "1"), "evento.ID_EVENTO");
-            Fone("EVT", id, "2", "100");
-            Fone("EVT", id, "3", "100");
-            Fone("EVT", id, "3", "0");
+            Fone("2", "EVT", id, "2", "100");
+            Fone("3", "EVT", id, "3", "100");
+            Fone("3", "EVT", id, "3", "0");
             string detalhe = Junto(p.Post("acesso/evento_detalhe", "ID_EVENTO", id));
             Assert.Contains("Bruno Aluno</td><td>Inscrito", detalhe);
             Assert.Contains("Carla Aluna</td><td>Cancelado", detalhe);
             Assert.DoesNotContain(g, p.Post("acesso/evento_listarpartial", "filtro.dt_ini", "2032-04-11", "evento.DS_TITULO", g, "evento.FL_SITUACAO", "0"));
             Assert.Contains("Festa " + g, p.Post("acesso/evento_listarpartial", "filtro.dt_ini", "2032-04-01", "filtro.dt_fim", "2032-04-30", "evento.DS_TITULO", g, "evento.FL_SITUACAO", "0"));
             Assert.Contains("Festa " + g, p.Post("acesso/evento_listar"));
-            Func<string, string> agenda = aluno => p.Post("apiremoto/calendar_mysql", "iddevice", "1", "aluno_id", aluno, "mes", "4", "ano", "2032");
+            Func<string, string> agenda = aluno => p.Post("apiremoto/calendar_mysql", "iddevice", aluno, "aluno_id", aluno, "mes", "4", "ano", "2032");
             Assert.Contains("19:30 Festa " + g, agenda("2"));
             Assert.DoesNotContain(g, agenda("3"));
         }

@@ -119,6 +119,8 @@ namespace fentera.tests
             var campos = Exercicio("0", "1", "Com imagem", "figura.png", "2", "Sim", "", "", "Não", "", "", "", "", "").Concat(new[]
                 { "listFilesNomes", "figura.png", "listFilesSrc", "data:image/png;base64," + Convert.ToBase64String(new byte[] { 137, 80, 78, 71, 1, 2, 3 }) });
             Assert.Contains("Exercício criado com sucesso", Tela("manutencao_exercicio_salvar_novo", campos.ToArray()));
+            Assert.Equal(HttpStatusCode.Found, new Portal().Send(HttpMethod.Post, "memoclass/manutencao_exercicio_salvar_novo", Exercicio("0", "1", "Sem entrar", "", "2")).StatusCode);
+            Assert.Equal("", IdExercicio("Sem entrar"));
             string tipo = Tela("manutencao_exercicio_tipo", "ID_TIPO", "1", "ID_EXERCICIO", IdExercicio("Com imagem"), "ID_NIVEL", "1", "ancora", "manutencao_exercicio_detalhe");
             Assert.Contains("value=\"Não\"", tipo);
             string endereco = Regex.Match(tipo, "<img src=\"([^\"]+)\"").Groups[1].Value;
@@ -131,6 +133,9 @@ namespace fentera.tests
         {
             Tela("manutencao_exercicio_salvar_novo", Exercicio("0", "1", "Quatro opções", "", "2", "A", "", "", "B", "", "", "C", "", "", "D", "", ""));
             string id = IdExercicio("Quatro opções");
+            var semEntrar = Exercicio(id, "1", "Sem entrar", "", "2").Concat(new[] { "ancora", "manutencao_exercicio_detalhe" }).ToArray();
+            Assert.Equal(HttpStatusCode.Found, new Portal().Send(HttpMethod.Post, "memoclass/manutencao_exercicio_salvar", semEntrar).StatusCode);
+            Assert.Equal(id, IdExercicio("Quatro opções"));
             var campos = Exercicio(id, "1", "Duas opções", "", "2", "A", "", "", "B", "", "", " ", "", "", "D", "", "").Concat(new[] { "ancora", "manutencao_exercicio_detalhe" });
             Assert.Contains("Exercício salvo com sucesso", Tela("manutencao_exercicio_salvar", campos.ToArray()));
             string tipo = Tela("manutencao_exercicio_tipo", "ID_TIPO", "1", "ID_EXERCICIO", id, "ID_NIVEL", "1", "ancora", "manutencao_exercicio_detalhe");

@@ -62,7 +62,7 @@ namespace fentera.tests
             Assert.Equal(idcode, Pagina(web));
             Assert.Equal(0, Validar(web, idcode));
 
-            Aceito(Escanear("9101", "1", Prefixo + idcode, "I have two brothers."));
+            Aceito(Escanear("1", "1", Prefixo + idcode, "I have two brothers."));
             Assert.Equal(1, Validar(web, idcode));
             string texto = Html(web, "carregar_texto", "idcode", idcode);
             Assert.Contains("Ana Aluna", texto);
@@ -71,7 +71,7 @@ namespace fentera.tests
             Assert.Equal(1, (int)web.Json("aluno/keepalive_texto", "idcode", idcode)["keepalive"]);
 
             Assert.Contains("EDIÇÃO SALVA!", Html(web, "salva_texto", "idcode", idcode, "texto_ds", "I have two brothers and a sister."));
-            LeTextoDaWeb("9101", "1", "I have two brothers and a sister.");
+            LeTextoDaWeb("1", "1", "I have two brothers and a sister.");
             Assert.Equal(-1, Validar(web, idcode));
             Assert.NotEqual(idcode, Pagina(web));
         }
@@ -81,12 +81,12 @@ namespace fentera.tests
         {
             var web = new Portal();
             string idcode = Pagina(web);
-            Aceito(Escanear("9102", "2", Prefixo + idcode, "My mother is a teacher."));
+            Aceito(Escanear("2", "2", Prefixo + idcode, "My mother is a teacher."));
             Assert.Equal(1, Validar(web, idcode));
             Assert.Contains("Bruno Aluno", Html(web, "carregar_texto", "idcode", idcode));
             Assert.Contains("EDIÇÃO CANCELADA!", Html(web, "cancela_texto", "idcode", idcode));
             Assert.Equal(-1, Validar(web, idcode));
-            LeTextoDaWeb("9102", "2", "");
+            LeTextoDaWeb("2", "2", "");
         }
 
         [Fact]
@@ -101,11 +101,11 @@ namespace fentera.tests
             Assert.Contains("EDIÇÃO SALVA!", Html(web, "salva_texto", "idcode", "outro", "texto_ds", "x"));
             Assert.Equal(0, Validar(web, idcode));
 
-            Assert.Equal("Código inválido!", (string)Escanear("9103", "1", idcode, "x")["DS_ERROR"]);
-            Assert.Equal("Código inválido!", (string)Escanear("9103", "1", "a;b;" + idcode, "x")["DS_ERROR"]);
-            Assert.Equal("Código inválido ou já usado!", (string)Escanear("9103", "1", Prefixo + "outro", "x")["DS_ERROR"]);
-            Aceito(Escanear("9103", "1", Prefixo + idcode, "x"));
-            Assert.Equal("Código inválido ou já usado!", (string)Escanear("9103", "1", Prefixo + idcode, "y")["DS_ERROR"]);
+            Assert.Equal("Código inválido!", (string)Escanear("1", "1", idcode, "x")["DS_ERROR"]);
+            Assert.Equal("Código inválido!", (string)Escanear("1", "1", "a;b;" + idcode, "x")["DS_ERROR"]);
+            Assert.Equal("Código inválido ou já usado!", (string)Escanear("1", "1", Prefixo + "outro", "x")["DS_ERROR"]);
+            Aceito(Escanear("1", "1", Prefixo + idcode, "x"));
+            Assert.Equal("Código inválido ou já usado!", (string)Escanear("1", "1", Prefixo + idcode, "y")["DS_ERROR"]);
         }
     }
 }

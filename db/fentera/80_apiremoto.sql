@@ -134,12 +134,13 @@ BEGIN
   SELECT COALESCE((SELECT DS_TEXTO FROM tb_memo_textos_aluno WHERE ID_ALUNO = pID_ALUNO AND ID_MEMO_TEXTO = pID_MEMO_TEXTO), '') AS DS_ANEXO;
 END //
 
--- The student's message in the thread of a recording; answers its ID_MSG.
-CREATE PROCEDURE proc_memoclass_record_novamsg_aluno(pDS_MSG TEXT, pID_ALUNO BIGINT, pID_MEMO_RECORD BIGINT, pID_PASSAPORTE VARCHAR(40))
+-- The student's message, or its attachment (TP_ANEXO), in the thread of a recording; answers its ID_MSG.
+CREATE PROCEDURE proc_memoclass_record_novamsg_aluno(pDS_ANEXO MEDIUMTEXT, pDS_MSG TEXT, pID_ALUNO BIGINT, pID_MEMO_RECORD BIGINT,
+  pID_PASSAPORTE VARCHAR(40), pTP_ANEXO BIGINT)
 BEGIN
-  INSERT INTO tb_memo_messenger (TP_ORIGEM, ID_ORIGEM, ID_ALUNO, ID_TURMA, FL_DIR, FL_ENVIADO, DS_MSG, DH_MSG)
+  INSERT INTO tb_memo_messenger (TP_ORIGEM, ID_ORIGEM, ID_ALUNO, ID_TURMA, FL_DIR, FL_ENVIADO, DS_MSG, TP_ANEXO, DS_ANEXO, DH_MSG)
   SELECT 2, pID_MEMO_RECORD, pID_ALUNO, (SELECT ID_TURMA FROM tb_recording_aluno WHERE ID_ALUNO = pID_ALUNO AND ID_MEMO_RECORDING = pID_MEMO_RECORD),
-    0, 1, pDS_MSG, NOW();
+    0, 1, pDS_MSG, NULLIF(pTP_ANEXO, 0), NULLIF(pDS_ANEXO, ''), NOW();
   SELECT LAST_INSERT_ID() AS ret;
 END //
 

@@ -1,5 +1,5 @@
 -- Dropdown lists of the communication screens (the situations of notifications and calendar days use
--- list SITUACAO), and the phone of the first student, as signing in on it records it.
+-- list SITUACAO), and the phones of the first three students, as signing in on them records them.
 
 INSERT INTO tb_lista (CD_LISTA, VALOR, TEXTO, NR_ORDEM) VALUES
   ('NOTIFICACAO_TIPO_ACAO', '1', 'Resposta', 1), ('NOTIFICACAO_TIPO_ACAO', '2', 'Próximo nível', 2),
@@ -13,4 +13,4 @@ INSERT INTO tb_lista (CD_LISTA, VALOR, TEXTO, NR_ORDEM) VALUES
   ('EVENTO_SITUACAO', '3', 'Cancelado', 3);
 
 INSERT INTO tb_dispositivo (ID_DISPOSITIVO, ID_ALUNO, DEV_MANUFACTURER, DEV_MODEL, DEV_PLATFORM) VALUES
-  (1, 1, 'Local', 'Phone', 'Android');
+  (1, 1, 'Local', 'Phone', 'Android'), (2, 2, 'Local', 'Phone', 'Android'), (3, 3, 'Local', 'Phone', 'Android');

@@ -1,5 +1,5 @@
 -- The phone interface: Ana's grade report (CGM 1001), and Elisa (student 10, user domain 2 '1010', password
--- SENHA10) in Turma C (class 103, level Basic 1) with her own memo class: text 1, recording 1 and package 1
+-- SENHA10, phone 5) in Turma C (class 103, level Basic 1) with her own memo class: text 1, recording 1 and package 1
 -- (exercises 1 and 2 pending) released to her; texts 2 and 3 and the checkpoint package 10 released to her class
 -- but not yet to her (the automatic processes do it).
 
@@ -16,6 +16,8 @@ INSERT INTO tb_seg_usuario (ID_USUARIO, ID_DOMINIO, CD_LOGIN, DS_NOME, DS_EMAIL,
   (10, 2, '1010', 'Elisa Aluna', 'elisa@localhost', 'SENHA10');
 
 INSERT INTO tb_turma (CODIGO, DESCRICAO, NIVEL_CODIGO, ID_PROFESSOR) VALUES (103, 'Turma C', 1, 1);
+
+INSERT INTO tb_dispositivo (ID_DISPOSITIVO, ID_ALUNO, DEV_MANUFACTURER, DEV_MODEL, DEV_PLATFORM) VALUES (5, 10, 'Local', 'Phone', 'Android');
 
 INSERT INTO tb_aluno (ID_ALUNO, ID_USUARIO, CD_MATRICULA, DS_SENHA_MATRICULA, DS_NOME, DS_EMAIL, ACCESS_TURMA, FL_TIPOMATRICULA, ID_CURSO, PEC) VALUES
   (10, 10, '1010', 'M1010', 'Elisa Aluna', 'elisa@localhost', 103, 1, 1, 'REG');

@@ -15,8 +15,8 @@ namespace fentera.JWT
     public class JWTAuthenticationFilter: AuthorizationFilterAttribute
     {
         /// <summary>
-        /// Set per request by IsUserAuthorized; an attribute instance can be shared across
-        /// requests.
+        /// Not set by IsUserAuthorized, which keeps each request's token in a local: an attribute
+        /// instance is shared across requests.
         /// </summary>
         public String token { get; set; }
 
@@ -68,7 +68,7 @@ namespace fentera.JWT
             string bearerToken = authHeaderValues.ElementAt(0);
             // The "Bearer " prefix is optional; without it the whole header value is treated as
             // the token.
-            token = bearerToken.StartsWith("Bearer ") ? bearerToken.Substring(7) : bearerToken;
+            string token = bearerToken.StartsWith("Bearer ") ? bearerToken.Substring(7) : bearerToken;
 
 
             var jwtAuthentication = new AuthenticationModule();

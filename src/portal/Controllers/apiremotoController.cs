@@ -116,6 +116,13 @@ namespace fentera.portal.Controllers
             this.WISEObjetos = new Objetos(this.seg_sessao);
         }
 
+        /// <summary>Recusa o aluno que não entrou neste celular (tb_dispositivo.ID_ALUNO, gravado no login).</summary>
+        void validaaluno(string iddevice, long aluno_id)
+        {
+            if (new tb_dispositivo { ID_DISPOSITIVO = Convert.ToInt64(iddevice), ID_ALUNO = aluno_id }.getFirst() == null)
+                throw new Exception("Aluno não encontrado");
+        }
+
         void getUpdates(ref APIMODEL model, long ID_ALUNO, DateTime dataRef, bool login = false)
         {
             DateTime dtOldRef = dataRef;
@@ -555,6 +562,7 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
+                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
                             this.WISEObjetos.notifica_msg.salvar(new tb_notifica_msg
                             {
                                 ID_ALUNO      = Convert.ToInt64(ds_tempo),
@@ -569,6 +577,7 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
+                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
                             this.WISEObjetos.notificacao.lida(Convert.ToInt64(ds_tempo), Convert.ToInt64(ds_arg1));
                             break;
 
@@ -576,6 +585,7 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
+                            validaaluno(iddevice, Convert.ToInt64(ds_arg1));
                             if (Convert.ToInt64(ds_arg2) == 100)
                                 this.WISEObjetos.evento.inscrever( Convert.ToInt64(ds_tempo), Convert.ToInt64(ds_arg1));
                             else
@@ -586,6 +596,7 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
+                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
                             if (ds_arg2 != "0null")
                             { 
                                 new proc_memoclass_exercicio_respostaaluno()
@@ -622,6 +633,7 @@ namespace fentera.portal.Controllers
                 if (this.WISEObjetos == null) 
                     initsessao(__ANONYMOUS__);
 
+                validaaluno(iddevice, aluno_id);
                 DateTime dtRef = convertDate(dtref);
                 getUpdates(ref api, aluno_id, dtRef);
             }
@@ -644,6 +656,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             APIMODEL api;
             try
@@ -699,6 +712,8 @@ namespace fentera.portal.Controllers
                 }, JsonRequestBehavior.AllowGet);
             }
 
+            validaaluno(iddevice, aluno_id.Value);
+
             List<tb_calendario> calendario = WISEObjetos.calendario.listarFromSQL(aluno_id.Value, mes.Value, ano.Value);
             foreach (tb_calendario a in WISEObjetos.calendario.listar(aluno_id.Value, mes.Value, ano.Value))
             {
@@ -748,6 +763,8 @@ namespace fentera.portal.Controllers
                     DS_ERROR = e.ToString()
                 }, JsonRequestBehavior.AllowGet);
             }
+
+            validaaluno(iddevice, aluno_id.Value);
 
             try
             {
@@ -818,6 +835,8 @@ namespace fentera.portal.Controllers
                     DS_ERROR = e.ToString()
                 }, JsonRequestBehavior.AllowGet);
             }
+
+            validaaluno(iddevice, aluno_id);
 
             APIMODEL api;
             try
@@ -931,6 +950,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             APIMODEL api;
             try
@@ -993,6 +1013,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             APIMODEL api;
             try
@@ -1041,6 +1062,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             String texto = "";
             APIMODEL api;
@@ -1107,6 +1129,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             APIMODEL api;
             try
@@ -1119,6 +1142,8 @@ namespace fentera.portal.Controllers
                     ID_ALUNO        = aluno_id.Value,
                     ID_MEMO_RECORD  = rec_id.Value,
                     DS_MSG          = (anexo_tp == 0) ? message : "",
+                    TP_ANEXO        = anexo_tp,
+                    DS_ANEXO        = (anexo_tp == 1) ? message : ""
                 }.Execute();
             }
             catch (Exception e)
@@ -1171,6 +1196,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             APIMODEL api;
             try
@@ -1212,6 +1238,7 @@ namespace fentera.portal.Controllers
 
             if (this.WISEObjetos == null)
                 initsessao(__ANONYMOUS__);
+            validaaluno(iddevice, aluno_id.Value);
 
             string texto_livre = "";
             APIMODEL api;
@@ -1246,6 +1273,7 @@ namespace fentera.portal.Controllers
         public JsonResult uploadfile(string iddevice, Int64? aluno_id, Int64? record_id)
         {
             this.writelog("in:uploadfile", new { iddevice, aluno_id, record_id});
+            validaaluno(iddevice, aluno_id.Value);
 
             string fileName = "";
             // Checa se pelo menos um arquivo foi enviado 
@@ -1412,7 +1440,7 @@ namespace fentera.portal.Controllers
             }
             else
             { 
-                return login(iddevice, "2." + (Convert.ToInt32(gcm)).ToString(), passwd.ToUpper(), 0);
+                return login(iddevice, "2." + (Convert.ToInt32(gcm)).ToString(), Server.UrlEncode(passwd.ToUpper()), 0);
             }
 
             this.writelog("out:setRegisterAluno", api);

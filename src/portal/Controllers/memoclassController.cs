@@ -581,7 +581,7 @@ namespace fentera.portal.Controllers
                         Id = int.Parse(item.ID_MSG.ToString()),
                         Data = item.DH_MSG.ToString(),
                         Descricao = item.DS_MSG,
-                        Nome = "[" + item.NM_ALUNO + "]",
+                        Nome = "[" + (item.FL_DIR == 1 ? item.NM_PROFESSOR : item.NM_ALUNO) + "]",
                         IsAnexo = item.DS_ANEXO == null ? false : true,
                     });
                 }
@@ -1425,6 +1425,8 @@ namespace fentera.portal.Controllers
         [HttpPost]
         public PartialViewResult manutencao_exercicio_salvar(List<string> listExercicio, List<string> listOpcoes, List<string> listFilesNomes, List<string> listFilesSrc, string folderWay, string ancora)
         {
+            base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Alterar, "manutencao_exercicio_salvar", null);
+
             if (listFilesNomes != null)
             {
                 for (int i = 0; i < listFilesNomes.Count; i++)
@@ -1498,6 +1500,8 @@ namespace fentera.portal.Controllers
         [HttpPost]
         public PartialViewResult manutencao_exercicio_salvar_novo(List<string> listExercicio, List<string> listOpcoes, List<string> listFilesNomes, List<string> listFilesSrc, string folderWay)
         {
+            base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Incluir, "manutencao_exercicio_salvar_novo", null);
+
             if (listFilesNomes != null)
             {
                 for (int i = 0; i < listFilesNomes.Count; i++)
