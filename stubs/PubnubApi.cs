@@ -173,6 +173,17 @@ namespace PubnubApi
             }
         }
 
+        /// <summary>Leaves every channel and drops the listeners.</summary>
+        public void Destroy()
+        {
+            lock (ChannelStore.Sync)
+            {
+                foreach (string channel in _channels) ChannelStore.RemoveSubscriber(KeyOf(channel), this);
+                _channels.Clear();
+                _listeners.Clear();
+            }
+        }
+
         internal bool IsSubscribed(string channel)
         {
             lock (ChannelStore.Sync) return _channels.Contains(channel);
@@ -268,16 +279,12 @@ namespace PubnubApi
         public DeleteMessageOperation Start(long timetoken) { _start = timetoken; return this; }
         public DeleteMessageOperation End(long timetoken) { _end = timetoken; return this; }
 
-        /// <summary>Removes the messages whose timetoken lies between Start and End, both included (either order); no bound means open.</summary>
+        /// <summary>Removes the messages whose timetoken lies after Start and up to End (Start excluded, End included); no bound means open.</summary>
         public Task<PNResult<PNDeleteMessageResult>> ExecuteAsync()
         {
             if (string.IsNullOrEmpty(_channel))
                 return Task.FromResult(new PNResult<PNDeleteMessageResult> { Status = PNStatus.BadRequest() });
-            long low = long.MinValue, high = long.MaxValue;
-            if (_start.HasValue && _end.HasValue) { low = Math.Min(_start.Value, _end.Value); high = Math.Max(_start.Value, _end.Value); }
-            else if (_start.HasValue) low = _start.Value;
-            else if (_end.HasValue) high = _end.Value;
-            ChannelStore.Remove(_pubnub.KeyOf(_channel), low, high);
+            ChannelStore.Remove(_pubnub.KeyOf(_channel), _start ?? long.MinValue, _end ?? long.MaxValue);
             return Task.FromResult(new PNResult<PNDeleteMessageResult>
             {
                 Result = new PNDeleteMessageResult(),
@@ -358,7 +365,7 @@ namespace PubnubApi
             lock (Sync)
             {
                 List<KeyValuePair<long, JToken>> list;
-                if (Messages.TryGetValue(key, out list)) list.RemoveAll(m => m.Key >= low && m.Key <= high);
+                if (Messages.TryGetValue(key, out list)) list.RemoveAll(m => m.Key > low && m.Key <= high);
                 Save();
             }
         }
@@ -370,6 +377,15 @@ namespace PubnubApi
                 List<WeakReference<Pubnub>> list;
                 if (!Subscribed.TryGetValue(key, out list)) Subscribed[key] = list = new List<WeakReference<Pubnub>>();
                 list.Add(new WeakReference<Pubnub>(pubnub));
+            }
+        }
+
+        public static void RemoveSubscriber(string key, Pubnub pubnub)
+        {
+            lock (Sync)
+            {
+                List<WeakReference<Pubnub>> list;
+                if (Subscribed.TryGetValue(key, out list)) list.RemoveAll(w => { Pubnub p; return !w.TryGetTarget(out p) || p == pubnub; });
             }
         }
 

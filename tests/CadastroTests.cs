@@ -108,6 +108,14 @@ namespace fentera.tests
             var admin = Portal.Admin();
             string id = NovoUsuario(admin, "senha1");
             string primeira = SenhaEnviada(admin, id, "senha1@teste");
+            var professora = new Portal();
+            professora.Entrar("3", "1", "prof");
+            var antes = Directory.GetFiles(PastaMail);
+            professora.Post("acesso/usuario_enviarsenha", "ID_USUARIO", id);
+            Assert.DoesNotContain(Directory.GetFiles(PastaMail).Except(antes).Select(File.ReadAllText), t => t.Contains("To: senha1@teste"));
+            professora.Post("acesso/usuario_resetarsenha", "ID_USUARIO", id);
+            professora.Post("acesso/professor_resetarsenha", "ID_PROFESSOR", "1", "ID_USUARIO", id);
+            Assert.Equal("", new Portal().Entrar("1", "senha1", primeira));
             Assert.Contains("name=\"seg_usuario.ID_USUARIO\" value=\"" + id + "\"", admin.Post("acesso/usuario_resetarsenha", "ID_USUARIO", id));
             string nova = SenhaEnviada(admin, id, "senha1@teste");
             Assert.NotEqual(primeira, nova);

@@ -46,6 +46,7 @@ namespace fentera.tests
             string texto = "Oi Bruno " + Guid.NewGuid();
             Enviar(p, "aluno2_professor1", texto);
             Assert.Contains(texto, Historico(p, "aluno2_professor1"));
+            Assert.DoesNotContain(texto, Historico(Portal.Admin(), "aluno2_professor1"));
             string lista = p.Post("chat/chat_channel_listar");
             Assert.Matches("channelName=aluno2_professor1&amp;receptorId=2&amp;isGroup=false\" onclick=\"[^\"]*\">Bruno Aluno</a></td>\\s*<td>Aluno</td>\\s*<td>" + texto + "</td>", lista);
             Assert.DoesNotContain("channelName=&amp;receptorId=2&amp;", lista);
@@ -58,6 +59,7 @@ namespace fentera.tests
             Historico(p, "", "101", "true");
             string texto = "De outro " + Guid.NewGuid();
             Enviar(p, "turma101_professor1", texto, "2");
+            new Portal().Post("chat/publishMessage", "CHANNEL_NAME", "turma101_professor1", "MESSAGE", texto, "LOGIN_ID", "1", "ID_DOMINIO", "3");
             Assert.DoesNotContain(texto, Historico(p, "turma101_professor1", "101", "true"));
             Assert.DoesNotContain(texto, p.Post("chat/chat_channel_listar"));
         }

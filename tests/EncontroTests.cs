@@ -98,7 +98,7 @@ namespace fentera.tests
         }
 
         [Fact]
-        public void ATeacherWithoutAKnownEmailGetsTheControllersError()
+        public void AMeetingTheServiceRefusesGetsTheControllersError()
         {
             var p = Portal.Admin();
             string id = Campo(p.Post("acesso/professor_salvar", "professor.ID_PROFESSOR", "", "professor.DS_NOME", "Rui Sem Conta",
@@ -108,6 +108,8 @@ namespace fentera.tests
             Assert.Equal(HttpStatusCode.InternalServerError, r.StatusCode);
             Assert.Contains("User in not exists with email : rui@teste", r.Content.ReadAsStringAsync().Result);
             Assert.DoesNotContain("Sem conta", p.Post("Encontro/encontro_listar"));
+            r = p.Send(HttpMethod.Post, "Encontro/encontro_salvar", Form("ds_titulo", "Sem fim", "is_recurring", "true"));
+            Assert.Contains("Invalid field: recurrence.end_date_time", r.Content.ReadAsStringAsync().Result);
         }
 
         [Fact]
@@ -117,10 +119,12 @@ namespace fentera.tests
             string detalhe = p.Post("Encontro/encontro_salvar", Form("ds_titulo", "Reuniao apagada"));
             string id = Campo(detalhe, "id_encontro"), zoom = Campo(detalhe, "id_zoom");
             Assert.Contains("\"id\":" + zoom + ",", NoServico());
-            string lista = p.Post("Encontro/delete_encontro", "encontro.id_encontro", id, "encontro.id_zoom", zoom);
+            string outra = Campo(p.Post("Encontro/encontro_salvar", Form("ds_titulo", "Reuniao mantida")), "id_zoom");
+            string lista = p.Post("Encontro/delete_encontro", "encontro.id_encontro", id, "encontro.id_zoom", outra);
             Assert.DoesNotContain("Reuniao apagada", lista);
             Assert.Contains("boas-vindas", lista);
             Assert.DoesNotContain("\"id\":" + zoom + ",", NoServico());
+            Assert.Contains("\"id\":" + outra + ",", NoServico());
         }
 
         [Fact]

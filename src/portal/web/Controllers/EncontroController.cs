@@ -73,13 +73,14 @@ namespace fentera.portal.web.Controllers
             try
             {
                 ValidaSessao(PERMISSAO.Cadastro, ACAO.Alterar, "encontro_listarpartial", model);
-                delete_meeting(model.encontro.id_zoom);
+                delete_meeting(WISEObjetos.encontro.encotro_detalhe(model.encontro.id_encontro.Value).id_zoom);
                 WISEObjetos.encontro.delete_encontro(model.encontro.id_encontro);
                 model.paginacao.quantidade = model.paginacao.quantidade;
             }
             catch (Exception ex)
             {
                 telemetry.TrackException(ex);
+                throw;
             }
             return encontro_listarpartial(model);
         }
@@ -315,6 +316,8 @@ namespace fentera.portal.web.Controllers
         }
         private ZoomEncontro create_zoom(EncontroDetalhe model, IRestResponse meeting)
         {
+            if (!meeting.IsSuccessful)
+                throw new Exception("Meeting not saved: " + meeting.Content);
             Zoom meet = JsonConvert.DeserializeObject<Zoom>(meeting.Content);
             var encontro = new ZoomEncontro()
             {
@@ -374,6 +377,8 @@ namespace fentera.portal.web.Controllers
             var request = new RestRequest(Method.DELETE);
             request.AddHeader("authorization", "Bearer " + token);
             IRestResponse response = client.Execute(request);
+            if (!response.IsSuccessful && response.StatusCode != HttpStatusCode.NotFound)
+                throw new Exception("Meeting not deleted: " + response.Content);
         }
         private ZoomEncontro UpdateMeeting(EncontroDetalhe model)
         {

@@ -279,7 +279,7 @@ namespace fentera.portal.web.Controllers
         public PartialViewResult usuario_resetarsenha(long ID_USUARIO)
         {
             ModelState.Clear();
-            _sessaovalida(true, "usuario_resetarsenha", new { ID_USUARIO });
+            ValidaSessao(PERMISSAO.Controle_Usuario, ACAO.Alterar, "usuario_resetarsenha", new { ID_USUARIO });
 
             WISEObjetos.seg_usuario.resetarsenha(ID_USUARIO);
             return usuario_detalhe(ID_USUARIO);
@@ -290,7 +290,7 @@ namespace fentera.portal.web.Controllers
         public PartialViewResult usuario_enviarsenha(uint ID_USUARIO)
         {
             ModelState.Clear();
-            _sessaovalida(true, "usuario_enviarsenha", new { ID_USUARIO });
+            ValidaSessao(PERMISSAO.Controle_Usuario, ACAO.Alterar, "usuario_enviarsenha", new { ID_USUARIO });
 
             WISEObjetos.seg_usuario.enviarsenha(ID_USUARIO, 1);
             
@@ -402,7 +402,7 @@ namespace fentera.portal.web.Controllers
         public PartialViewResult professor_resetarsenha(long ID_PROFESSOR, long ID_USUARIO)
         {
             ModelState.Clear();
-            _sessaovalida(true, "professor_resetarsenha", new { ID_USUARIO });
+            ValidaSessao(PERMISSAO.Controle_Usuario, ACAO.Alterar, "professor_resetarsenha", new { ID_USUARIO });
 
             WISEObjetos.seg_usuario.resetarsenha(ID_USUARIO);
             return professor_detalhe(ID_PROFESSOR);
@@ -737,7 +737,7 @@ namespace fentera.portal.web.Controllers
         [HttpPost]
         public PartialViewResult notificacao_enviar_listarpartial(notificacaoViewModel model)
         {
-            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "aluno_listarpartial", model);
+            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "notificacao_enviar_listarpartial", model);
 
             if (!string.IsNullOrWhiteSpace(Request["dia1"]))
             {
@@ -912,10 +912,10 @@ namespace fentera.portal.web.Controllers
             model.listOrdenacao = model.listcalendario.listOrdenacao;
             model.listSituacao = WISEObjetos.calendario.selectlistSituacao();
             model.listSituacao.Add(new SelectValue { value = "0", text = "(todos)" });
-            model.calendario.ID_SITUACAO = 0;
+            model.calendario.ID_SITUACAO = model.calendario.ID_SITUACAO ?? 0;
             model.listTipo = WISEObjetos.calendario.selectlistTipo();
             model.listTipo.Add(new SelectValue { value = "0", text = "(todos)" });
-            model.calendario.CD_TIPO = 0;
+            model.calendario.CD_TIPO = model.calendario.CD_TIPO ?? 0;
 
 
             return PartialView("calendario_listar", model);
@@ -1002,7 +1002,7 @@ namespace fentera.portal.web.Controllers
         [HttpPost]
         public PartialViewResult blog_listarpartial(blogViewModel model)
         {
-            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "notificacao_listarpartial", model);
+            ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "blog_listarpartial", model);
 
             model.listblog = WISEObjetos.blog.listar(model.paginacao, model.filtro, model.blog);
             model.paginacao = model.listblog.paginacao;
@@ -1073,7 +1073,7 @@ namespace fentera.portal.web.Controllers
             model.listOrdenacao = model.listevento.listOrdenacao;
             model.listSituacao = WISEObjetos.evento.selectlistSituacao();
             model.listSituacao.Add(new SelectValue { value = "0", text = "(todos)" });
-            model.evento.FL_SITUACAO = 0;
+            model.evento.FL_SITUACAO = model.evento.FL_SITUACAO ?? 0;
 
 
             return PartialView("evento_listar", model);

@@ -5,6 +5,7 @@ using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Mvc;
+using fentera.comum;
 using fentera.entity;
 using fentera.viewmodels;
 using Microsoft.ApplicationInsights;
@@ -16,7 +17,7 @@ namespace fentera.portal.web.Controllers
     {
         TelemetryClient telemetry;
 
-        private static Pubnub pubnub { get; set; }
+        private Pubnub pubnub { get; set; }
 
         private string PublishKey = ConfigurationManager.AppSettings["publishKey"];
         private string SubscribeKey = ConfigurationManager.AppSettings["subscribeKey"];
@@ -69,6 +70,7 @@ namespace fentera.portal.web.Controllers
                     model.isGroup = isGroup;
                     channelName = await criar_chat_channel(model, seg_sessao.CD_LOGIN);
                 }
+                ValidaCanal(channelName);
                 ViewBag.ChannelName = channelName;
                 ViewBag.LoginId = seg_sessao.CD_LOGIN;
                 ViewBag.isGroup = isGroup;
@@ -101,6 +103,7 @@ namespace fentera.portal.web.Controllers
             {
                 return Json(JsonRequestBehavior.AllowGet);
             }
+            ValidaCanal(model.CHANNEL_NAME);
 
             pnConfiguration.Uuid = seg_sessao.CD_LOGIN;
 
@@ -118,7 +121,7 @@ namespace fentera.portal.web.Controllers
             return Json(JsonRequestBehavior.AllowGet);
         }
 
-        public void publishMessage(messageDetail _model)
+        private void publishMessage(messageDetail _model)
         {
 
             long timetoken = (long)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds;
@@ -163,6 +166,7 @@ namespace fentera.portal.web.Controllers
                     .Message(message)
                     .Execute(new PNPublishResultExt((publishResult, publishStatus) =>
                     {
+                        pubnubObj.Destroy();
                     }));
                 }
             });
@@ -173,18 +177,28 @@ namespace fentera.portal.web.Controllers
         public async Task<ActionResult> deleteMessage(messageDetail model)
         {
             ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_sendMessage", null);
+            ValidaCanal(model.CHANNEL_NAME);
             PNHistoryResult response = new PNHistoryResult();
             pubnub = new Pubnub(pnConfiguration);
 
             PNResult<PNDeleteMessageResult> deleteMessageResponse = await pubnub.DeleteMessages()
                     .Channel(model.CHANNEL_NAME)
-                    .Start(model.START_TIME)
+                    .Start(model.START_TIME - 1)
                     .End(model.START_TIME)
                     .ExecuteAsync();
+            if (deleteMessageResponse.Status.Error)
+                throw new Exception("Mensagem não excluída");
 
 
 
             return PartialView("_ChatHistoryPartial", response);
+        }
+
+        /// <summary>Recusa o canal que não é um dos canais do professor da sessão.</summary>
+        private void ValidaCanal(string channelName)
+        {
+            if (!WISEObjetos.chat.listar_professor_chatChannel(FormataDados.getInt64(seg_sessao.CD_LOGIN) ?? 0, seg_sessao.ID_DOMINIO ?? 0).Any(c => c.CHANNEL_NAME == channelName))
+                throw new SessaoInvalidaException("Acesso negado: " + channelName);
         }
 
         private async Task<string> criar_chat_channel(chatChannelReq _model, string cd_login)
