@@ -98,8 +98,11 @@ namespace fentera.tests
             Assert.Contains("CÓDIGO INVÁLIDO", Html(web, "carregar_texto", "idcode", "outro"));
             Assert.Equal(0, (int)web.Json("aluno/keepalive_texto", "idcode", "outro")["keepalive"]);
             Assert.Contains("EDIÇÃO CANCELADA!", Html(web, "cancela_texto", "idcode", "outro"));
-            Assert.Contains("EDIÇÃO SALVA!", Html(web, "salva_texto", "idcode", "outro", "texto_ds", "x"));
+            Assert.Contains("CÓDIGO INVÁLIDO", Html(web, "salva_texto", "idcode", "outro", "texto_ds", "x"));
             Assert.Equal(0, Validar(web, idcode));
+            var semPagina = new Portal();
+            Assert.Equal(-1, Validar(semPagina, idcode));
+            Assert.Contains("CÓDIGO INVÁLIDO", Html(semPagina, "carregar_texto", "idcode", idcode));
 
             Assert.Equal("Código inválido!", (string)Escanear("1", "1", idcode, "x")["DS_ERROR"]);
             Assert.Equal("Código inválido!", (string)Escanear("1", "1", "a;b;" + idcode, "x")["DS_ERROR"]);

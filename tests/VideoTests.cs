@@ -38,6 +38,8 @@ namespace fentera.tests
             Assert.Contains("aula1.mp4", detalhe);
             Assert.Contains("value=\"1\" selected", detalhe);
             Assert.Equal("conteudo de Aula gravada", new WebClient().DownloadString(Endereco(detalhe)));
+            Enviar(new Portal(), "Aula sem entrar", "1", "aula0.mp4");
+            Assert.DoesNotContain("Aula sem entrar", p.Post("video/video_listar"));
         }
 
         [Fact]

@@ -77,10 +77,10 @@ namespace fentera.portal
                 });
         }
 
-        /// <summary>Envia o conteúdo (data URL em base64) como pasta/nome, sem esperar.</summary>
-        public static void UploadFileAsync(string pasta, string nome, string conteudo)
+        /// <summary>Envia o conteúdo (data URL em base64) como pasta/nome, numa tarefa que se pode esperar.</summary>
+        public static Task UploadFileAsync(string pasta, string nome, string conteudo)
         {
-            Task.Run(() => Upload(pasta, nome, conteudo));
+            return Task.Run(() => Upload(pasta, nome, conteudo));
         }
 
         /// <summary>Endereço assinado e temporário de um objeto.</summary>

@@ -32,7 +32,7 @@ namespace fentera.portal.Controllers
                 {
                     using (StreamWriter outputFile = new StreamWriter(ConfigurationManager.AppSettings["LOG_ERROR"] + @"\logerro_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", true))
                     {
-                        outputFile.WriteLine("/******  Error <" + DateTime.Now.ToString("hh:mm") + "> ******/");
+                        outputFile.WriteLine("/******  Error <" + DateTime.Now.ToString("HH:mm") + "> ******/");
                         outputFile.WriteLine(filterContext.Exception.Message);
                         outputFile.WriteLine(filterContext.Exception.ToString());
                         outputFile.WriteLine("\n");
@@ -68,7 +68,7 @@ namespace fentera.portal.Controllers
                 {
                     using (StreamWriter outputFile = new StreamWriter(ConfigurationManager.AppSettings["LOG_ERROR"] + @"\loginfo_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", true))
                     {
-                        outputFile.WriteLine(DateTime.Now.ToString("hh:mm") + ": [" + name + "]");
+                        outputFile.WriteLine(DateTime.Now.ToString("HH:mm") + ": [" + name + "]");
                         outputFile.WriteLine(jsSearializer.Serialize(log));
                         outputFile.WriteLine("");
                     }

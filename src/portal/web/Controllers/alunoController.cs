@@ -37,7 +37,7 @@ namespace fentera.portal.web.Controllers
                 {
                     using (StreamWriter writer = new StreamWriter(ConfigurationManager.AppSettings["LOG_ERROR"] + "\\logaluno_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", true))
                     {
-                        writer.WriteLine(DateTime.Now.ToString("hh:mm") + ": [" + name + "]");
+                        writer.WriteLine(DateTime.Now.ToString("HH:mm") + ": [" + name + "]");
                         writer.WriteLine(jser.Serialize(log));
                         writer.WriteLine("");
                     }
@@ -91,14 +91,15 @@ namespace fentera.portal.web.Controllers
                 model.idcode = WISEObjetos.memo_class.getUUIDCode(Request.UserHostAddress); ;
                 Session.Add("idcode", model.idcode);
 
-                QRCodeGenerator qrGenerator = new QRCodeGenerator();
-                QRCodeData qrCodeData = qrGenerator.CreateQrCode("MEMO CLASS YOUR ACCESS. ;" + model.idcode, QRCodeGenerator.ECCLevel.Q);
-                QRCode qrCode = new QRCode(qrCodeData);
-                Bitmap qrCodeImage = qrCode.GetGraphic(20);
-
-                MemoryStream MyMemoryStream = new MemoryStream();
-                qrCodeImage.Save(MyMemoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
-                model.qrcode = Convert.ToBase64String(MyMemoryStream.ToArray());
+                using (QRCodeGenerator qrGenerator = new QRCodeGenerator())
+                using (QRCodeData qrCodeData = qrGenerator.CreateQrCode("MEMO CLASS YOUR ACCESS. ;" + model.idcode, QRCodeGenerator.ECCLevel.Q))
+                using (QRCode qrCode = new QRCode(qrCodeData))
+                using (Bitmap qrCodeImage = qrCode.GetGraphic(20))
+                using (MemoryStream MyMemoryStream = new MemoryStream())
+                {
+                    qrCodeImage.Save(MyMemoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                    model.qrcode = Convert.ToBase64String(MyMemoryStream.ToArray());
+                }
             }
             catch (Exception ex)
             {
@@ -115,7 +116,7 @@ namespace fentera.portal.web.Controllers
             ModelState.Clear();
             _login_anonymous();
 
-            if (Session["idcode"].ToString() != model.idcode)
+            if (Convert.ToString(Session["idcode"]) != model.idcode)
             {
                 var result_err = new { isworking = -1 };
                 return Json(result_err, JsonRequestBehavior.AllowGet);
@@ -154,7 +155,7 @@ namespace fentera.portal.web.Controllers
 
             writelog("carregar_texto", new { ip = Request.UserHostAddress, idcode = model.idcode });
             
-            if (Session["idcode"].ToString() != model.idcode)
+            if (Convert.ToString(Session["idcode"]) != model.idcode)
             {
                 ViewBag.message = "CÓDIGO INVÁLIDO";
                 ViewBag.nobutton = "nobutton";
@@ -183,6 +184,9 @@ namespace fentera.portal.web.Controllers
             catch (Exception ex)
             {
                 telemetry.TrackException(ex);
+                ViewBag.message = "TEXTO NÃO CARREGADO!";
+                ViewBag.nobutton = "nobutton";
+                return PartialView("Error", model);
             }
 
 
@@ -197,7 +201,7 @@ namespace fentera.portal.web.Controllers
             _login_anonymous();
             writelog("keepalive_texto", new { ip = Request.UserHostAddress, idcode = model.idcode });
 
-            if (Session["idcode"].ToString() != model.idcode)
+            if (Convert.ToString(Session["idcode"]) != model.idcode)
             {
                 var result = new { keepalive = 0 };
                 return Json(result, JsonRequestBehavior.AllowGet);
@@ -219,7 +223,7 @@ namespace fentera.portal.web.Controllers
 
 
             // se não for o mesmo, é erro, mas como vai voltar a página inicial não se importa
-            if (Session["idcode"].ToString() == model.idcode)
+            if (Convert.ToString(Session["idcode"]) == model.idcode)
             {
                 WISEObjetos.memo_class.cancelaSessaoAluno(model.idcode);
             }
@@ -239,19 +243,23 @@ namespace fentera.portal.web.Controllers
 
             try
             {
-                // se não for o mesmo, é erro, mas como vai voltar a página inicial não se importa
-                if (Session["idcode"].ToString() == model.idcode)
+                // se não for o mesmo, é erro: nada é salvo e a página diz que o código é inválido
+                if (Convert.ToString(Session["idcode"]) == model.idcode)
                 {
                     //a sessão tem os valores reais, mandar
                     WISEObjetos.memo_class.salvaTextoAluno(model.idcode, model.texto_ds);
+                    ViewBag.message = "EDIÇÃO SALVA!";
                 }
+                else
+                    ViewBag.message = "CÓDIGO INVÁLIDO";
 
-                ViewBag.message = "EDIÇÃO SALVA!";
                 ViewBag.nobutton = "nobutton";
             }
             catch (Exception ex)
             {
                 telemetry.TrackException(ex);
+                ViewBag.message = "EDIÇÃO NÃO SALVA!";
+                ViewBag.nobutton = "nobutton";
             }
 
             return PartialView("Error", model);

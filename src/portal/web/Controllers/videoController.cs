@@ -97,6 +97,7 @@ namespace fentera.portal.web.Controllers
                                                     string idTurma, int idNivel, string duration,long idProfessor,int idDominio
                                                     ,string thumbnail)
         {    
+                ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "VideoUpload", null);
                 if (Request.Files.Count > 0)
                 {
                     HttpPostedFileBase uploadedFile = Request.Files[0];
@@ -110,7 +111,7 @@ namespace fentera.portal.web.Controllers
                         await AsyncUploadFile(s3DirectoryName, fileName, filestrem);
 
                         thumbnailFilename = System.IO.Path.GetFileNameWithoutExtension(S3url + fileName) + ".png";
-                        AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
+                        await AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
                    
                         proc_addvideofiles p = new proc_addvideofiles();
                         p.id = 0;
@@ -184,7 +185,7 @@ namespace fentera.portal.web.Controllers
                         fileName = Path.GetFileName(uploadedFile.FileName);
                         await AsyncUploadFile(s3DirectoryName, fileName, filestrem);
                         thumbnailFilename = System.IO.Path.GetFileNameWithoutExtension(uploadedFile.FileName) + ".png";
-                        AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
+                        await AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
 
                     }
                 }
@@ -318,7 +319,7 @@ namespace fentera.portal.web.Controllers
                     StorageClass = S3StorageClass.StandardInfrequentAccess,
                     PartSize = 10291456,
                     Key = filepath,
-                    CannedACL = S3CannedACL.PublicRead
+                    CannedACL = S3CannedACL.Private
                 };
                 //tracks upload progress on the event
                 uploadRequest.UploadProgressEvent += new EventHandler<UploadProgressArgs>(uploadRequest_UploadProgressEvent);
@@ -327,10 +328,12 @@ namespace fentera.portal.web.Controllers
             catch (AmazonS3Exception e)
             {
                 Console.WriteLine("Error encountered on server. Message:'{0}' when writing an object", e.Message);
+                throw;
             }
             catch (Exception e)
             {
                 Console.WriteLine("Unknown encountered on server. Message:'{0}' when writing an object", e.Message);
+                throw;
             }
         }
 
