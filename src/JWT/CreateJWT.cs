@@ -44,7 +44,7 @@ namespace fentera.JWT
             // give different key bytes on another server.
             var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
             // issuedAt is passed as null, so the token carries nbf and exp but no iat claim.
-            var token = (JwtSecurityToken)tokenHandler.CreateJwtSecurityToken(
+            var token = tokenHandler.CreateJwtSecurityToken(
                 issuer: "FenteRa",
                 audience: "FenteRa",
                 subject: claimsIdentity,
@@ -85,7 +85,7 @@ namespace fentera.JWT
             // Uses the same algorithm and encoding as the access token; only the key source
             // differs.
             var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
-            var token = (JwtSecurityToken)tokenHandler.CreateJwtSecurityToken(
+            var token = tokenHandler.CreateJwtSecurityToken(
                 issuer: "FenteRa",
                 audience: "FenteRa",
                 subject: claimsIdentity,

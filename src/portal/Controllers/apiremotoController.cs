@@ -200,7 +200,7 @@ namespace fentera.portal.Controllers
                     descr_en    = "",
                     content_pt  = r.DS_CONTENT,
                     content_en  = "",
-                    situacao    = (Int32)(r.FL_ATIVO.Value),
+                    situacao    = r.FL_ATIVO.Value,
                     url_thumb   = r.DS_THUMBNAIL,
                     url_fullimage = r.DS_FULLIMAGE
                 });
@@ -218,7 +218,7 @@ namespace fentera.portal.Controllers
                     s_hora = r.HR_EVENTO,
                     titulo = r.DS_TITULO,
                     descr  = r.DS_EVENTO,
-                    situacao = (Int32)(r.FL_SITUACAO.Value)
+                    situacao = r.FL_SITUACAO.Value
                 });
             }
 
@@ -229,17 +229,17 @@ namespace fentera.portal.Controllers
                 model.EVENT_INSCR.Add(new APIEvent()
                 {
                     id = (Int32)(r.ID_EVENTO.Value),
-                    situacao = (Int32)(r.FL_SITUACAO.Value)
+                    situacao = r.FL_SITUACAO.Value
                 });
             }
 
             
 
             //MEMORY CLASS -> TEXTO    
-            List<tb_memo_textos_aluno> tb_memo_aluno = (List<tb_memo_textos_aluno>) new tb_memo_textos_aluno()
+            List<tb_memo_textos_aluno> tb_memo_aluno = new tb_memo_textos_aluno()
             {
-                ID_ALUNO = ( Int64? )ID_ALUNO,
-                DH_REF = (DateTime?)dataRef
+                ID_ALUNO = ID_ALUNO,
+                DH_REF = dataRef
             }.getList();
 
             model.MC_TEXTO = new List<APIMemoClassTexto>();
@@ -265,12 +265,12 @@ namespace fentera.portal.Controllers
             }
             
 
-            List<tb_memo_messenger> tb_memo_classtext = (List<tb_memo_messenger>)new tb_memo_messenger()
+            List<tb_memo_messenger> tb_memo_classtext = new tb_memo_messenger()
             {
-                ID_ALUNO   = (Int64?)ID_ALUNO,
-                TP_ORIGEM  = (Int64?)1,
-                FL_ENVIADO = (Int64?)1,
-                DH_MSG     = (DateTime?)dataRef
+                ID_ALUNO   = ID_ALUNO,
+                TP_ORIGEM  = 1,
+                FL_ENVIADO = 1,
+                DH_MSG     = dataRef
             }.getList();
 
             model.MC_TEXTO_MSG = new List<APIMemoClassTextoMessage>();
@@ -283,15 +283,15 @@ namespace fentera.portal.Controllers
                     ID_SEQ = (Int32)(r.ID_SEQ.Value),
                     DS_DATA = r.DH_MSG_TEXT,
                     DS_TEXTO_PT = ((r.TP_ANEXO==null)?r.DS_MSG:r.DS_ANEXO),
-                    FL_DIR  = (Int32)(r.FL_DIR.Value),
+                    FL_DIR  = r.FL_DIR.Value,
                     TP_ANEXO = (Int32)((r.TP_ANEXO == null) ? 0 : (Int64)r.TP_ANEXO),
                 });
             }
 
-            List<tb_memo_recording_aluno> tb_memo_alunorecord = (List<tb_memo_recording_aluno>)new tb_memo_recording_aluno()
+            List<tb_memo_recording_aluno> tb_memo_alunorecord = new tb_memo_recording_aluno()
             {
-                ID_ALUNO = (Int64?)ID_ALUNO,
-                DH_REF   = (DateTime?)dataRef
+                ID_ALUNO = ID_ALUNO,
+                DH_REF   = dataRef
             }.getList();
             model.MC_REC = new List<APIMemoClassRecording>();
             foreach (tb_memo_recording_aluno r in tb_memo_alunorecord)
@@ -313,12 +313,12 @@ namespace fentera.portal.Controllers
                 });
             }
 
-            List<tb_memo_messenger> tb_memo_ressmsg = (List<tb_memo_messenger>)new tb_memo_messenger()
+            List<tb_memo_messenger> tb_memo_ressmsg = new tb_memo_messenger()
             {
-                ID_ALUNO = (Int64?)ID_ALUNO,
-                TP_ORIGEM = (Int64?)2,
-                FL_ENVIADO = (Int64?)1,
-                DH_MSG = (DateTime?)dataRef
+                ID_ALUNO = ID_ALUNO,
+                TP_ORIGEM = 2,
+                FL_ENVIADO = 1,
+                DH_MSG = dataRef
             }.getList();
             model.MC_REC_MSG = new List<APIMemoClassRecordingMessage>();
             foreach (tb_memo_messenger r in tb_memo_ressmsg)
@@ -330,7 +330,7 @@ namespace fentera.portal.Controllers
                     ID_SEQ = (Int32)(r.ID_SEQ.Value),
                     DS_DATA = r.DH_MSG_TEXT,
                     DS_TEXTO_PT = ((r.TP_ANEXO == null) ? r.DS_MSG : r.DS_ANEXO),
-                    FL_DIR = (Int32)(r.FL_DIR.Value),
+                    FL_DIR = r.FL_DIR.Value,
                     TP_ANEXO = (Int32)((r.TP_ANEXO == null) ? 0 : (Int64)r.TP_ANEXO),
                 });
             }
@@ -847,15 +847,15 @@ namespace fentera.portal.Controllers
                 };
 
                 tb_memo_exercicio_aluno exerciciosPendentes = new tb_memo_exercicio_aluno();
-                exerciciosPendentes.ID_ALUNO   = (long?)aluno_id;
+                exerciciosPendentes.ID_ALUNO   = aluno_id;
                 exerciciosPendentes.ID_SITUACAO = 1;
                 if (exercicio_id > 0)
-                    exerciciosPendentes.ID_EXERCICIO_DIFER = (long?) exercicio_id;
+                    exerciciosPendentes.ID_EXERCICIO_DIFER = exercicio_id;
                 if (turma_id > 0)
-                    exerciciosPendentes.ID_TURMA = (long?)turma_id;
-                exerciciosPendentes.FL_CHECKPOINT = (long?) fl_checkpoint;
+                    exerciciosPendentes.ID_TURMA = turma_id;
+                exerciciosPendentes.FL_CHECKPOINT = fl_checkpoint;
 
-                List<tb_memo_exercicio_aluno> listaExercicios = (List<tb_memo_exercicio_aluno>)exerciciosPendentes.getList();
+                List<tb_memo_exercicio_aluno> listaExercicios = exerciciosPendentes.getList();
 
                 api.MC_EXERCISE        = new List<APIMemoClassExercise>();
                 api.MC_EXERCISE_OPCAO  = new List<APIMemoClassExerciseOpcao>();
@@ -895,7 +895,7 @@ namespace fentera.portal.Controllers
                     
                     tb_memo_exercicio_opcao opcaoPesquisa = new tb_memo_exercicio_opcao();
                     opcaoPesquisa.ID_EXERCICIO = exerc.ID_EXERCICIO;
-                    List<tb_memo_exercicio_opcao> listOpcoes = (List<tb_memo_exercicio_opcao>)(opcaoPesquisa.getList()); 
+                    List<tb_memo_exercicio_opcao> listOpcoes = opcaoPesquisa.getList(); 
                     foreach (tb_memo_exercicio_opcao opcao in listOpcoes.OrderBy(x => x.ID_OPCAO).ToList())
                     {
                         api.MC_EXERCISE_OPCAO.Add(new APIMemoClassExerciseOpcao()

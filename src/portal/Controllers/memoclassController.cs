@@ -971,7 +971,7 @@ namespace fentera.portal.Controllers
 
             model.nivel = new tb_access_niveis();
             model.listNivel = new List<tb_access_niveis>();
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_access_niveis>)(model.nivel)).getList())
+            foreach (var item in model.nivel.getList())
             {
                 if (item.FL_ATIVO == 1)
                     model.listNivel.Add(item);
@@ -1003,7 +1003,7 @@ namespace fentera.portal.Controllers
                 telemetry.TrackException(ex);
             }
 
-            tela.pacotes = ((ralvelin.plataforma.comum.models.ModelBase<tb_pacote_exercicio>)(tela.pacote)).getList().ToList();
+            tela.pacotes = tela.pacote.getList();
 
             return PartialView("pacote_exercicio_listar", tela);
         }
@@ -1035,7 +1035,7 @@ namespace fentera.portal.Controllers
                         Response.Cookies["pacote_exercicio.ID_NIVEL"].Value = model.pacote.ID_NIVEL.ToString();
                     }
                 }
-            List<tb_pacote_exercicio> listPacotes = ((ralvelin.plataforma.comum.models.ModelBase<tb_pacote_exercicio>)(model.pacote)).getList().ToList();
+            List<tb_pacote_exercicio> listPacotes = model.pacote.getList();
             model.pacotes = new List<tb_pacote_exercicio>();
 
             if (model.pacote.ID_NIVEL == null)
@@ -1178,7 +1178,7 @@ namespace fentera.portal.Controllers
             tela.nivel = new tb_access_niveis();
             tela.idDominio = idDominio;
             tela.listNivel = new List<tb_access_niveis>();
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_access_niveis>)(tela.nivel)).getList().ToList().OrderBy(x => x.CODIGO))
+            foreach (var item in tela.nivel.getList().OrderBy(x => x.CODIGO))
             {
                 if (item.FL_ATIVO == 1)
                     tela.listNivel.Add(item);
@@ -1197,7 +1197,7 @@ namespace fentera.portal.Controllers
             tela.nivel = new tb_access_niveis();
             tela.listNivel = new List<tb_access_niveis>();
             model.listNivel = new List<tb_access_niveis>();
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_access_niveis>)(model.nivel)).getList().ToList().OrderBy(x => x.CODIGO))
+            foreach (var item in model.nivel.getList().OrderBy(x => x.CODIGO))
             {
                 if (item.FL_ATIVO == 1)
                     tela.listNivel.Add(item);
@@ -1229,7 +1229,7 @@ namespace fentera.portal.Controllers
             model.ID_NIVEL = ID_NIVEL;
 
             if (ID_DOMINIO == null)
-                model.idDominio = (long?)1;
+                model.idDominio = 1;
             else
                 model.idDominio = ID_DOMINIO;
 
@@ -1241,7 +1241,7 @@ namespace fentera.portal.Controllers
         {
             ModelState.Clear();
 
-            base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "manutencao_exercicio_listar_detalhe", (long?)model.nivel.CODIGO);
+            base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "manutencao_exercicio_listar_detalhe", model.nivel.CODIGO);
             access_niveisViewMode tela = new access_niveisViewMode();
             access_niveisViewMode list = GetModelAccess_Niveis(model.nivel.CODIGO);
             tela.exercicios = new List<tb_exercicio>();
@@ -1290,7 +1290,7 @@ namespace fentera.portal.Controllers
             tela.tipoExercicio = new tb_tipo_exercicio();
 
             tela.listTipoExercicio = new List<tb_tipo_exercicio>();
-            tela.listTipoExercicio = ((ralvelin.plataforma.comum.models.ModelBase<tb_tipo_exercicio>)(tela.tipoExercicio)).getList().ToList();
+            tela.listTipoExercicio = tela.tipoExercicio.getList();
             
             tela.idNivel = ID_NIVEL;
 
@@ -1311,9 +1311,9 @@ namespace fentera.portal.Controllers
             tela.exercicios[0].DS_AUDIO = "";
             tela.exercicios[0].DS_IMAGEM = "";
             tela.exercicios[0].DS_VIDEO = "";
-            tela.exercicios[0].ID_NIVEL = (long)ID_NIVEL;
+            tela.exercicios[0].ID_NIVEL = ID_NIVEL;
             tela.ancora = "manutencao_exercicio_listar";
-            tela.idDominio = (long?)1;
+            tela.idDominio = 1;
 
 
             tela.opcaoExercicios = new List<tb_exercicio_opcao>();
@@ -1334,7 +1334,7 @@ namespace fentera.portal.Controllers
             tela.pacotes = new List<tb_pacote_exercicio>();
             pacote_exercicioViewMode temp_model = new pacote_exercicioViewMode();
             temp_model.pacote= new tb_pacote_exercicio();
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_pacote_exercicio>)(temp_model.pacote)).getList().ToList())
+            foreach (var item in temp_model.pacote.getList())
 			{
 			  if (item.ID_NIVEL == ID_NIVEL)
                   tela.pacotes.Add(item);
@@ -1358,14 +1358,14 @@ namespace fentera.portal.Controllers
             tela.nivel.CODIGO = ID_NIVEL;
             tela.ancora = ancora;
             if (ID_DOMINIO == null)
-                tela.idDominio = (long?)1;
+                tela.idDominio = 1;
             else
                 tela.idDominio = ID_DOMINIO;
 
             exercicioViewMode temp_model = new exercicioViewMode();
             temp_model.exercicio = new tb_exercicio();
             temp_model.exercicio.ID_NIVEL = ID_NIVEL;
-            List<tb_exercicio> exerc =((ralvelin.plataforma.comum.models.ModelBase<tb_exercicio>)(temp_model.exercicio)).getList().ToList().OrderBy(x => x.ID_EXERCICIO).ToList();
+            List<tb_exercicio> exerc = temp_model.exercicio.getList().OrderBy(x => x.ID_EXERCICIO).ToList();
 
             tela.exercicios = new List<tb_exercicio>();
             for (int i = 0; i < exerc.Count; i++)
@@ -1382,7 +1382,7 @@ namespace fentera.portal.Controllers
             exercicioOpcaoViewMode temp_model2 = new exercicioOpcaoViewMode();
             temp_model2.exercicioOpcao = new tb_exercicio_opcao();
             temp_model2.exercicioOpcao.ID_EXERCICIO = ID_EXERCICIO;
-            tela.opcaoExercicios = ((ralvelin.plataforma.comum.models.ModelBase<tb_exercicio_opcao>)(temp_model2.exercicioOpcao)).getList().ToList().OrderBy(x => x.ID_OPCAO).ToList();
+            tela.opcaoExercicios = temp_model2.exercicioOpcao.getList().OrderBy(x => x.ID_OPCAO).ToList();
             if (tela.opcaoExercicios.Count < 4)
             {
                 int taxa = 4 - tela.opcaoExercicios.Count;
@@ -1399,7 +1399,7 @@ namespace fentera.portal.Controllers
             tela.pacotes = new List<tb_pacote_exercicio>();
             pacote_exercicioViewMode temp_model3 = new pacote_exercicioViewMode();
             temp_model3.pacote = new tb_pacote_exercicio();
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_pacote_exercicio>)(temp_model3.pacote)).getList().ToList())
+            foreach (var item in temp_model3.pacote.getList())
             {
                 if (item.ID_PACOTE == tela.exercicios[0].ID_PACOTE)
                 {
@@ -1554,13 +1554,13 @@ namespace fentera.portal.Controllers
             tela.nivel = new tb_access_niveis();
             tela.listNivel = new List<tb_access_niveis>();
             tela.nivel.CODIGO = ID_NIVEL;
-            tela.listNivel = ((ralvelin.plataforma.comum.models.ModelBase<tb_access_niveis>)(tela.nivel)).getList().ToList();
+            tela.listNivel = tela.nivel.getList();
 
             exercicioViewMode temp_model3 = new exercicioViewMode();
             temp_model3.exercicio = new tb_exercicio();
             tela.exercicios = new List<tb_exercicio>();
             temp_model3.exercicio.ID_NIVEL = ID_NIVEL;
-            foreach (var item in ((ralvelin.plataforma.comum.models.ModelBase<tb_exercicio>)(temp_model3.exercicio)).getList().ToList().OrderBy(x => x.ID_EXERCICIO))
+            foreach (var item in temp_model3.exercicio.getList().OrderBy(x => x.ID_EXERCICIO))
             {
                 if (item.ID_NIVEL == ID_NIVEL)
                     tela.exercicios.Add(item);

@@ -334,7 +334,7 @@ namespace fentera.portal.web.Controllers
                 iniciar_url = meet.start_url,
                 juntar_url = meet.join_url,
                 duracao = (model.hours * 60) + model.minutes,
-                dt_termino = model.is_recurring ? Convert.ToDateTime(model.dt_termino) : meet.start_time.AddMinutes((double)((model.hours * 60) + model.minutes)),
+                dt_termino = model.is_recurring ? Convert.ToDateTime(model.dt_termino) : meet.start_time.AddMinutes((model.hours * 60) + model.minutes),
                 id_encontro = model.id_encontro,
                 id_professor = model.id_professor,
                 id_criar = model.id_criar,
