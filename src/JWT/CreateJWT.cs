@@ -35,7 +35,6 @@ namespace fentera.JWT
             });
 
 
-            DateTime now = DateTime.UtcNow;
             // The signing key is read from appSettings "secretAccess"; validation has to use the
             // same bytes or every token is rejected.
             string secretKey = ConfigurationManager.AppSettings["secretAccess"];
@@ -54,8 +53,7 @@ namespace fentera.JWT
                 issuedAt: null
                 );
 
-            var tokenString = tokenHandler.WriteToken(token);
-            return tokenString;
+            return tokenHandler.WriteToken(token);
 
         }
 
@@ -80,8 +78,6 @@ namespace fentera.JWT
             });
 
 
-            DateTime now = DateTime.UtcNow;
-
             // Uses the same algorithm and encoding as the access token; only the key source
             // differs.
             var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
@@ -95,8 +91,7 @@ namespace fentera.JWT
                 issuedAt: null
                 );
 
-            var tokenString = tokenHandler.WriteToken(token);
-            return tokenString;
+            return tokenHandler.WriteToken(token);
         }
     }
 }

@@ -1281,7 +1281,6 @@ namespace fentera.portal.Controllers
             { 
                 HttpPostedFileBase file = Request.Files[0];
 
-                fileName = System.IO.Path.GetFileName(file.FileName);
                 fileName = "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + "_" + System.IO.Path.GetFileName(file.FileName);
                 string path = System.IO.Path.Combine(Server.MapPath("~/UPLOADFILE/"), fileName);
                 file.SaveAs(path);

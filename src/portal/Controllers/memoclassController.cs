@@ -1374,7 +1374,7 @@ namespace fentera.portal.Controllers
                 {
                     tela.exercicios.Add(exerc[i]);
                     tela.exercicioAnt = i > 0 ? exerc[i - 1] : new tb_exercicio();
-                    tela.exercicioProx = (i >= exerc.Count - 1) ? new tb_exercicio() : tela.exercicioProx = exerc[i + 1];
+                    tela.exercicioProx = (i >= exerc.Count - 1) ? new tb_exercicio() : exerc[i + 1];
                     break;
                 }
             }
@@ -1588,10 +1588,8 @@ namespace fentera.portal.Controllers
 
             base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Incluir, "processos", null);
 
-            long II = 0;
-            II = new proc_memoclass_limpar_turmas().Execute();
             processo tela = new processo();
-            tela.ret = II;
+            tela.ret = new proc_memoclass_limpar_turmas().Execute();
             return PartialView("processos", tela);
         }
 
@@ -1601,10 +1599,8 @@ namespace fentera.portal.Controllers
 
             base.ValidaSessao(PERMISSAO.Cadastro, ACAO.Incluir, "processos", null);
 
-            long II = 0;
-            II = new proc_memoclass_liberar_todos_exercicios().Execute();
             processo tela = new processo();
-            tela.ret = II;
+            tela.ret = new proc_memoclass_liberar_todos_exercicios().Execute();
 
             return PartialView("processos", tela);
         }

@@ -75,7 +75,6 @@ namespace fentera.portal.web.Controllers
                 ValidaSessao(PERMISSAO.Cadastro, ACAO.Alterar, "encontro_listarpartial", model);
                 delete_meeting(WISEObjetos.encontro.encotro_detalhe(model.encontro.id_encontro.Value).id_zoom);
                 WISEObjetos.encontro.delete_encontro(model.encontro.id_encontro);
-                model.paginacao.quantidade = model.paginacao.quantidade;
             }
             catch (Exception ex)
             {
@@ -209,8 +208,7 @@ namespace fentera.portal.web.Controllers
             var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "users/" + email + "? login_type=100");
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", "Bearer " + token);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         private IRestResponse create_meeting(string token, EncontroDetalhe model, string user_id)
         {
@@ -311,8 +309,7 @@ namespace fentera.portal.web.Controllers
                 });
                 request.AddParameter("application/json", body, ParameterType.RequestBody);
             }
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         private ZoomEncontro create_zoom(EncontroDetalhe model, IRestResponse meeting)
         {
@@ -497,8 +494,7 @@ namespace fentera.portal.web.Controllers
             var client = new RestClient(ConfigurationManager.AppSettings["ZOOM_API_URL"] + "meetings/" + id_zoom);
             var request = new RestRequest(Method.GET);
             request.AddHeader("authorization", "Bearer " + token);
-            IRestResponse response = client.Execute(request);
-            return response;
+            return client.Execute(request);
         }
         #endregion
     }

@@ -250,8 +250,6 @@ namespace fentera.portal.web.Controllers
         {
             ValidaSessao(PERMISSAO.Controle_Usuario, ACAO.Alterar, "usuariopermissao_salvar", seg_usuario_permissao);
 
-            usuarioViewModel model = new usuarioViewModel();
-
             WISEObjetos.seg_usuario_permissao.salvar(seg_usuario_permissao);
             return usuario_detalhe(seg_usuario_permissao.ID_USUARIO.Value);
         }

@@ -88,7 +88,7 @@ namespace fentera.portal.web.Controllers
             try
             {
                 //busca o idcode não modificável para o login atual
-                model.idcode = WISEObjetos.memo_class.getUUIDCode(Request.UserHostAddress); ;
+                model.idcode = WISEObjetos.memo_class.getUUIDCode(Request.UserHostAddress);
                 Session.Add("idcode", model.idcode);
 
                 using (QRCodeGenerator qrGenerator = new QRCodeGenerator())
@@ -118,8 +118,7 @@ namespace fentera.portal.web.Controllers
 
             if (Convert.ToString(Session["idcode"]) != model.idcode)
             {
-                var result_err = new { isworking = -1 };
-                return Json(result_err, JsonRequestBehavior.AllowGet);
+                return Json(new { isworking = -1 }, JsonRequestBehavior.AllowGet);
             }
 
             tb_seg_sessao_aluno seg_sessao_aluno = WISEObjetos.memo_class.seg_sessao_aluno(Request.UserHostAddress, model.idcode);
@@ -130,20 +129,15 @@ namespace fentera.portal.web.Controllers
                 Session.Add("texto_id", seg_sessao_aluno.ID_ORIGEM);
                 Session.Add("texto_ds", seg_sessao_aluno.DS_TEXTO);
 
-                var result_editing = new { isworking = 1 };
-                return Json(result_editing, JsonRequestBehavior.AllowGet);
+                return Json(new { isworking = 1 }, JsonRequestBehavior.AllowGet);
             }
 
             if (seg_sessao_aluno.ID_SITUACAO == 1)
             {
-                var result_wait = new { isworking = 0 };
-
-                return Json(result_wait, JsonRequestBehavior.AllowGet);
+                return Json(new { isworking = 0 }, JsonRequestBehavior.AllowGet);
             }
 
-            var result = new { isworking = -1 };
-
-            return Json(result, JsonRequestBehavior.AllowGet);
+            return Json(new { isworking = -1 }, JsonRequestBehavior.AllowGet);
         }
 
         [HttpPost]
@@ -203,14 +197,12 @@ namespace fentera.portal.web.Controllers
 
             if (Convert.ToString(Session["idcode"]) != model.idcode)
             {
-                var result = new { keepalive = 0 };
-                return Json(result, JsonRequestBehavior.AllowGet);
+                return Json(new { keepalive = 0 }, JsonRequestBehavior.AllowGet);
             }
 
             WISEObjetos.memo_class.keepalive(model.idcode);
 
-            var resultok = new { keepalive = 1 };
-            return Json(resultok, JsonRequestBehavior.AllowGet);
+            return Json(new { keepalive = 1 }, JsonRequestBehavior.AllowGet);
         }
 
         [HttpPost]

@@ -95,8 +95,6 @@ namespace fentera.portal.web.Controllers
         [HttpPost]
         public async Task<ActionResult> sendMessage(messageDetail model)
         {
-            PNHistoryResult response = new PNHistoryResult();
-
             ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "chat_sendMessage", null);
 
             if (Convert.ToString(model.LOGIN_ID) != seg_sessao.CD_LOGIN)
@@ -203,7 +201,6 @@ namespace fentera.portal.web.Controllers
 
         private async Task<string> criar_chat_channel(chatChannelReq _model, string cd_login)
         {
-            PNHistoryResult response = new PNHistoryResult();
             string retorno = string.Empty;
             try
             {

@@ -48,7 +48,7 @@ namespace fentera.portal.web.Controllers
             videoViewModels model = new videoViewModels();
             try
             {
-                model.ProfessorId = seg_sessao.ID_USUARIO ?? 1; ;
+                model.ProfessorId = seg_sessao.ID_USUARIO ?? 1;
                 model.DominioId = seg_sessao.ID_DOMINIO ?? 1; 
                 model.listNivel = WISEObjetos.aluno.selectlistAccess("NIVEL2");
                 int firstItemid = Convert.ToInt32(model.listNivel[0].value);
@@ -190,7 +190,7 @@ namespace fentera.portal.web.Controllers
                     }
                 }
                 long iduser = seg_sessao.ID_USUARIO ?? 1;
-                long iddominio = seg_sessao.ID_DOMINIO ?? 1; ;
+                long iddominio = seg_sessao.ID_DOMINIO ?? 1;
                 fileName = fileName.Replace(S3url, "");
                 thumbnailFilename = String.IsNullOrEmpty(thumbnailFilename) ?  System.IO.Path.GetFileNameWithoutExtension(fileName) + ".png" : thumbnailFilename;
 
@@ -297,10 +297,7 @@ namespace fentera.portal.web.Controllers
 
         private static void uploadRequest_UploadProgressEvent(object sender, UploadProgressArgs e)
         {
-            var totalBytes = e.TotalBytes;
-            var transferredBytes = e.TransferredBytes;
-
-            processStatus = Convert.ToDecimal(100 * (Convert.ToDecimal(e.TransferredBytes) / Convert.ToDecimal(e.TotalBytes))).ToString("0");
+            processStatus = (100 * (Convert.ToDecimal(e.TransferredBytes) / Convert.ToDecimal(e.TotalBytes))).ToString("0");
         }
         public async static Task AsyncUploadFile(string folderName, string fileName, Stream filestream)
         {
@@ -308,13 +305,13 @@ namespace fentera.portal.web.Controllers
             try
             {
                 s3Client = new AmazonS3Client(videoAwsAccessKeyId, videoAwsSecretAccessKey, new AmazonS3Config { ServiceURL = ConfigurationManager.AppSettings["S3Endpoint"], ForcePathStyle = true, SignatureVersion = "2" });
-                string filepath = $"{Uri.EscapeUriString(folderName)}" + "/" + $"{fileName}";
+                string filepath = Uri.EscapeUriString(folderName) + "/" + fileName;
                 var fileTransferUtility = new TransferUtility(s3Client);
 
                
                 var uploadRequest = new TransferUtilityUploadRequest
                 {
-                    BucketName = $"{videoBucketName}",
+                    BucketName = videoBucketName,
                     InputStream = filestream,
                     StorageClass = S3StorageClass.StandardInfrequentAccess,
                     PartSize = 10291456,
