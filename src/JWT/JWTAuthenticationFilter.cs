@@ -59,9 +59,9 @@ namespace fentera.JWT
             // Fetch Bearer token from HTTP request header
             IEnumerable<string> authHeaderValues;
             bool canGetHeader = request.Headers.TryGetValues("Authorization", out authHeaderValues);
-            // Despite its name, this flags more than one header value; such requests are refused.
-            bool headerIsEmpty = canGetHeader && authHeaderValues.Count() > 1;
-            if (!canGetHeader || headerIsEmpty)
+            // A request with more than one Authorization value is refused.
+            bool hasManyValues = canGetHeader && authHeaderValues.Count() > 1;
+            if (!canGetHeader || hasManyValues)
             {
                 return false;
             }

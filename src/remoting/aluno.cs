@@ -90,7 +90,7 @@ namespace fentera.remoting
             return selecionar("SELECT CODIGO AS value, DESCRICAO AS text FROM tb_turma WHERE STATUS = 'N' ORDER BY DESCRICAO");
         }
 
-        public WISESelect turmaListNivalwise(long ID_NIVEL)
+        public WISESelect turmaListNivelwise(long ID_NIVEL)
         {
             return selecionar("SELECT CODIGO AS value, DESCRICAO AS text FROM tb_turma WHERE NIVEL_CODIGO = @ID_NIVEL AND STATUS = 'N' ORDER BY DESCRICAO", new { ID_NIVEL });
         }

@@ -39,7 +39,7 @@ namespace fentera.remoting
         }
 
         /// <summary>The meeting as its form shows it (start as dd/MM/yyyy hh:mm AM, end date as yyyy-MM-dd), with its occurrences.</summary>
-        public EncontroDetalhe encotro_detalhe(long id_encontro)
+        public EncontroDetalhe encontro_detalhe(long id_encontro)
         {
             EncontroDetalhe e = Banco.consultar<EncontroDetalhe>(
                 "SELECT e.ID_ENCONTRO AS id_encontro, e.DS_TITULO AS ds_titulo, e.DS_DESCR AS ds_descr, DATE_FORMAT(e.DT_INICIAR, '%d/%m/%Y %h:%i %p') AS dt_iniciar, " +

@@ -62,21 +62,21 @@ namespace fentera.portal.Controllers
         {
             try
             { 
-                System.Web.Script.Serialization.JavaScriptSerializer jsSearializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+                System.Web.Script.Serialization.JavaScriptSerializer jsSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 
                 if (ConfigurationManager.AppSettings["LOG_NIVEL"] == "TUDO")
                 {
                     using (StreamWriter outputFile = new StreamWriter(ConfigurationManager.AppSettings["LOG_ERROR"] + @"\loginfo_" + DateTime.Now.ToString("yyyyMMdd") + ".txt", true))
                     {
                         outputFile.WriteLine(DateTime.Now.ToString("HH:mm") + ": [" + name + "]");
-                        outputFile.WriteLine(jsSearializer.Serialize(log));
+                        outputFile.WriteLine(jsSerializer.Serialize(log));
                         outputFile.WriteLine("");
                     }
                 }
                 else
                 {
                     System.Diagnostics.Trace.TraceError("[ " + name + " ]");
-                    System.Diagnostics.Trace.TraceError(jsSearializer.Serialize(log));
+                    System.Diagnostics.Trace.TraceError(jsSerializer.Serialize(log));
                 }
             }
             catch
@@ -336,7 +336,7 @@ namespace fentera.portal.Controllers
             }
 
             if (login)
-                geAlunoNotas(ref model, ID_ALUNO, dataRef);
+                getAlunoNotas(ref model, ID_ALUNO, dataRef);
 
             //Controle de referência de data
             proc_getdate_ret r2 = new proc_getdate()
@@ -361,7 +361,7 @@ namespace fentera.portal.Controllers
                 return 0.4;
         }
 
-        void geAlunoNotas(ref APIMODEL model, long ID_ALUNO, DateTime dataRef)
+        void getAlunoNotas(ref APIMODEL model, long ID_ALUNO, DateTime dataRef)
         {
             WISELista<cdb_boletim> ret = WISEObjetos.nota_aluno.listar((int) ID_ALUNO , dataRef);
 
@@ -478,7 +478,7 @@ namespace fentera.portal.Controllers
             Int64 t;
             string tp;
             int len;
-            string ds_tempo;
+            string ds_arg0;
             string ds_arg1;
             string ds_arg2;
             string ds_arg3;
@@ -500,9 +500,9 @@ namespace fentera.portal.Controllers
                     len = Convert.ToInt32(msg.Substring(i, i2 - i));
                     i = i2 + 1;
                     if (len == 0)
-                        ds_tempo = "";
+                        ds_arg0 = "";
                     else
-                        ds_tempo = msg.Substring(i, len);
+                        ds_arg0 = msg.Substring(i, len);
                     i += len + 1;
 
                     i2 = msg.IndexOf('|', i);
@@ -544,7 +544,7 @@ namespace fentera.portal.Controllers
                     switch (tp)
                     { 
                         case "LOG":
-                            this.writelog(convertDate(t).ToShortTimeString(), ds_tempo);
+                            this.writelog(convertDate(t).ToShortTimeString(), ds_arg0);
                             break;
 
                         case "FCM":
@@ -553,7 +553,7 @@ namespace fentera.portal.Controllers
 
                             this.WISEObjetos.dispositivo.salvar(new tb_dispositivo
                                                                 {
-                                                                    ID_DISPOSITIVO = Convert.ToInt64(ds_tempo),
+                                                                    ID_DISPOSITIVO = Convert.ToInt64(ds_arg0),
                                                                     DS_FCM_TOKEN   = ds_arg1
                                                                 });
                             break;
@@ -562,10 +562,10 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
-                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
+                            validaaluno(iddevice, Convert.ToInt64(ds_arg0));
                             this.WISEObjetos.notifica_msg.salvar(new tb_notifica_msg
                             {
-                                ID_ALUNO      = Convert.ToInt64(ds_tempo),
+                                ID_ALUNO      = Convert.ToInt64(ds_arg0),
                                 ID_NOTIFICACAO = Convert.ToInt64(ds_arg1),
                                 DS_MENSAGEM   = ds_arg2,
                                 FL_USUARIO    = 1,
@@ -577,8 +577,8 @@ namespace fentera.portal.Controllers
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
-                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
-                            this.WISEObjetos.notificacao.lida(Convert.ToInt64(ds_tempo), Convert.ToInt64(ds_arg1));
+                            validaaluno(iddevice, Convert.ToInt64(ds_arg0));
+                            this.WISEObjetos.notificacao.lida(Convert.ToInt64(ds_arg0), Convert.ToInt64(ds_arg1));
                             break;
 
                         case "EVT":
@@ -587,22 +587,22 @@ namespace fentera.portal.Controllers
 
                             validaaluno(iddevice, Convert.ToInt64(ds_arg1));
                             if (Convert.ToInt64(ds_arg2) == 100)
-                                this.WISEObjetos.evento.inscrever( Convert.ToInt64(ds_tempo), Convert.ToInt64(ds_arg1));
+                                this.WISEObjetos.evento.inscrever( Convert.ToInt64(ds_arg0), Convert.ToInt64(ds_arg1));
                             else
-                                this.WISEObjetos.evento.cancelar(Convert.ToInt64(ds_tempo), Convert.ToInt64(ds_arg1));
+                                this.WISEObjetos.evento.cancelar(Convert.ToInt64(ds_arg0), Convert.ToInt64(ds_arg1));
                             break;
 
                         case "MCE":
                             if (this.WISEObjetos == null)
                                 initsessao(__ANONYMOUS__);
 
-                            validaaluno(iddevice, Convert.ToInt64(ds_tempo));
+                            validaaluno(iddevice, Convert.ToInt64(ds_arg0));
                             if (ds_arg2 != "0null")
                             { 
                                 new proc_memoclass_exercicio_respostaaluno()
                                 {
                                     ID_PASSAPORTE = seg_sessao.ID_PASSAPORTE,
-                                    ID_ALUNO      = Convert.ToInt64(ds_tempo),
+                                    ID_ALUNO      = Convert.ToInt64(ds_arg0),
                                     ID_EXERCICIO  = Convert.ToInt64(ds_arg1),
                                     NR_GOALS_OK   = Convert.ToInt64(ds_arg2),
                                     NR_GOALS_TOT  = Convert.ToInt64(ds_arg3),
@@ -611,7 +611,7 @@ namespace fentera.portal.Controllers
                             break;
 
                         case "OUT":
-                            this.writelog("LOGOUT", ds_tempo);
+                            this.writelog("LOGOUT", ds_arg0);
                             break;
                     }
                 }

@@ -1332,9 +1332,9 @@ namespace fentera.portal.Controllers
             }
 
             tela.pacotes = new List<tb_pacote_exercicio>();
-            pacote_exercicioViewMode temp_model = new pacote_exercicioViewMode();
-            temp_model.pacote= new tb_pacote_exercicio();
-            foreach (var item in temp_model.pacote.getList())
+            pacote_exercicioViewMode pesquisaPacote = new pacote_exercicioViewMode();
+            pesquisaPacote.pacote= new tb_pacote_exercicio();
+            foreach (var item in pesquisaPacote.pacote.getList())
 			{
 			  if (item.ID_NIVEL == ID_NIVEL)
                   tela.pacotes.Add(item);
@@ -1362,10 +1362,10 @@ namespace fentera.portal.Controllers
             else
                 tela.idDominio = ID_DOMINIO;
 
-            exercicioViewMode temp_model = new exercicioViewMode();
-            temp_model.exercicio = new tb_exercicio();
-            temp_model.exercicio.ID_NIVEL = ID_NIVEL;
-            List<tb_exercicio> exerc = temp_model.exercicio.getList().OrderBy(x => x.ID_EXERCICIO).ToList();
+            exercicioViewMode pesquisaExercicio = new exercicioViewMode();
+            pesquisaExercicio.exercicio = new tb_exercicio();
+            pesquisaExercicio.exercicio.ID_NIVEL = ID_NIVEL;
+            List<tb_exercicio> exerc = pesquisaExercicio.exercicio.getList().OrderBy(x => x.ID_EXERCICIO).ToList();
 
             tela.exercicios = new List<tb_exercicio>();
             for (int i = 0; i < exerc.Count; i++)
@@ -1379,14 +1379,14 @@ namespace fentera.portal.Controllers
                 }
             }
 
-            exercicioOpcaoViewMode temp_model2 = new exercicioOpcaoViewMode();
-            temp_model2.exercicioOpcao = new tb_exercicio_opcao();
-            temp_model2.exercicioOpcao.ID_EXERCICIO = ID_EXERCICIO;
-            tela.opcaoExercicios = temp_model2.exercicioOpcao.getList().OrderBy(x => x.ID_OPCAO).ToList();
+            exercicioOpcaoViewMode pesquisaOpcao = new exercicioOpcaoViewMode();
+            pesquisaOpcao.exercicioOpcao = new tb_exercicio_opcao();
+            pesquisaOpcao.exercicioOpcao.ID_EXERCICIO = ID_EXERCICIO;
+            tela.opcaoExercicios = pesquisaOpcao.exercicioOpcao.getList().OrderBy(x => x.ID_OPCAO).ToList();
             if (tela.opcaoExercicios.Count < 4)
             {
-                int taxa = 4 - tela.opcaoExercicios.Count;
-                for (int i = 0; i < taxa; i++)
+                int faltantes = 4 - tela.opcaoExercicios.Count;
+                for (int i = 0; i < faltantes; i++)
                 {
                     tb_exercicio_opcao opcao = new tb_exercicio_opcao();
                     opcao.DS_IMAGEM = "";
@@ -1397,9 +1397,9 @@ namespace fentera.portal.Controllers
             }
 
             tela.pacotes = new List<tb_pacote_exercicio>();
-            pacote_exercicioViewMode temp_model3 = new pacote_exercicioViewMode();
-            temp_model3.pacote = new tb_pacote_exercicio();
-            foreach (var item in temp_model3.pacote.getList())
+            pacote_exercicioViewMode pesquisaPacote = new pacote_exercicioViewMode();
+            pesquisaPacote.pacote = new tb_pacote_exercicio();
+            foreach (var item in pesquisaPacote.pacote.getList())
             {
                 if (item.ID_PACOTE == tela.exercicios[0].ID_PACOTE)
                 {
@@ -1556,11 +1556,11 @@ namespace fentera.portal.Controllers
             tela.nivel.CODIGO = ID_NIVEL;
             tela.listNivel = tela.nivel.getList();
 
-            exercicioViewMode temp_model3 = new exercicioViewMode();
-            temp_model3.exercicio = new tb_exercicio();
+            exercicioViewMode pesquisaExercicio = new exercicioViewMode();
+            pesquisaExercicio.exercicio = new tb_exercicio();
             tela.exercicios = new List<tb_exercicio>();
-            temp_model3.exercicio.ID_NIVEL = ID_NIVEL;
-            foreach (var item in temp_model3.exercicio.getList().OrderBy(x => x.ID_EXERCICIO))
+            pesquisaExercicio.exercicio.ID_NIVEL = ID_NIVEL;
+            foreach (var item in pesquisaExercicio.exercicio.getList().OrderBy(x => x.ID_EXERCICIO))
             {
                 if (item.ID_NIVEL == ID_NIVEL)
                     tela.exercicios.Add(item);

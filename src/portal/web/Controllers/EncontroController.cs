@@ -73,7 +73,7 @@ namespace fentera.portal.web.Controllers
             try
             {
                 ValidaSessao(PERMISSAO.Cadastro, ACAO.Alterar, "encontro_listarpartial", model);
-                delete_meeting(WISEObjetos.encontro.encotro_detalhe(model.encontro.id_encontro.Value).id_zoom);
+                delete_meeting(WISEObjetos.encontro.encontro_detalhe(model.encontro.id_encontro.Value).id_zoom);
                 WISEObjetos.encontro.delete_encontro(model.encontro.id_encontro);
             }
             catch (Exception ex)
@@ -93,8 +93,8 @@ namespace fentera.portal.web.Controllers
                 ValidaSessao(PERMISSAO.Cadastro, ACAO.Consultar, "encontro_detalhe", new { id });
                 if (id != null && id > 0)
                 {
-                    model.encontro = WISEObjetos.encontro.encotro_detalhe(id.Value);
-                    model.list_turma = WISEObjetos.aluno.turmaListNivalwise(model.encontro.id_nivel);
+                    model.encontro = WISEObjetos.encontro.encontro_detalhe(id.Value);
+                    model.list_turma = WISEObjetos.aluno.turmaListNivelwise(model.encontro.id_nivel);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace fentera.portal.web.Controllers
         private static string GenerateJSONWebToken()
         {
 
-            var aux_dt_iniciar = DateTime.UtcNow.AddMinutes(5);
+            var expires = DateTime.UtcNow.AddMinutes(5);
             var tokenHandler = new JwtSecurityTokenHandler();
             var key = ConfigurationManager.AppSettings["ZOOM_API_KEY"];
             var secret = ConfigurationManager.AppSettings["ZOOM_SECRET_KEY"];
@@ -181,7 +181,7 @@ namespace fentera.portal.web.Controllers
             var securityKey = new SymmetricSecurityKey(Encoding.Default.GetBytes(secret));
             var credentials = new SigningCredentials(securityKey, SecurityAlgorithms.HmacSha256);
 
-            var token = tokenHandler.CreateJwtSecurityToken(key, key, null, null, aux_dt_iniciar, null, credentials);
+            var token = tokenHandler.CreateJwtSecurityToken(key, key, null, null, expires, null, credentials);
             return tokenHandler.WriteToken(token);
         }
 

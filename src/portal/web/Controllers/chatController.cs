@@ -140,7 +140,7 @@ namespace fentera.portal.web.Controllers
                 _model.CHANNEL_NAME
                 }).Execute();
 
-            SubscribeCallbackExt listenerSubscribeCallack = new SubscribeCallbackExt(
+            SubscribeCallbackExt listenerSubscribeCallback = new SubscribeCallbackExt(
             delegate (PubnubApi.Pubnub pubnubObj, PNMessageResult<Object> messageResult)
             {
                 if (messageResult != null)
@@ -151,7 +151,7 @@ namespace fentera.portal.web.Controllers
                     messageList.Add(deserializeJSON);
                 }
             },
-            delegate (PubnubApi.Pubnub pubnubObj, PNPresenceEventResult presencResult)
+            delegate (PubnubApi.Pubnub pubnubObj, PNPresenceEventResult presenceResult)
             {
             },
             delegate (PubnubApi.Pubnub pubnubObj, PNStatus statusResult)
@@ -168,7 +168,7 @@ namespace fentera.portal.web.Controllers
                     }));
                 }
             });
-            pubnub.AddListener(listenerSubscribeCallack);
+            pubnub.AddListener(listenerSubscribeCallback);
         }
 
         [HttpPost]

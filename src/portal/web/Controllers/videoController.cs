@@ -52,7 +52,7 @@ namespace fentera.portal.web.Controllers
                 model.DominioId = seg_sessao.ID_DOMINIO ?? 1; 
                 model.listNivel = WISEObjetos.aluno.selectlistAccess("NIVEL2");
                 int firstItemid = Convert.ToInt32(model.listNivel[0].value);
-                model.listTurma = WISEObjetos.aluno.turmaListNivalwise(firstItemid);
+                model.listTurma = WISEObjetos.aluno.turmaListNivelwise(firstItemid);
             }
             catch (Exception ex)
             {
@@ -69,7 +69,7 @@ namespace fentera.portal.web.Controllers
             WISESelect model = new WISESelect();
             try
             {
-                model = WISEObjetos.aluno.turmaListNivalwise(nivelId);
+                model = WISEObjetos.aluno.turmaListNivelwise(nivelId);
             }
             catch (Exception ex)
             {
@@ -80,15 +80,15 @@ namespace fentera.portal.web.Controllers
         [HttpPost]
         public ActionResult VideoUpload1(FormCollection collection)
         {
-            addvideoModel searchViewModel = new addvideoModel
+            addvideoModel video = new addvideoModel
             {
                 title = collection["video.title"],
                 description = collection["video.description"]
             };
             byte[] byteArray = Encoding.ASCII.GetBytes(collection["filePath"]);
             
-            searchViewModel.videoFile = new MemoryStream(byteArray);
-            searchViewModel.videoName = collection["fileName"];
+            video.videoFile = new MemoryStream(byteArray);
+            video.videoName = collection["fileName"];
 
             return video_listar();
         }
@@ -106,9 +106,9 @@ namespace fentera.portal.web.Controllers
                     {
                     processStatus = "0";
                     string thumbnailFilename = "";
-                        Stream filestrem = uploadedFile.InputStream;
+                        Stream filestream = uploadedFile.InputStream;
                         string fileName = Path.GetFileName(uploadedFile.FileName);
-                        await AsyncUploadFile(s3DirectoryName, fileName, filestrem);
+                        await AsyncUploadFile(s3DirectoryName, fileName, filestream);
 
                         thumbnailFilename = System.IO.Path.GetFileNameWithoutExtension(S3url + fileName) + ".png";
                         await AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
@@ -146,7 +146,7 @@ namespace fentera.portal.web.Controllers
             {
                 model.listNivel = WISEObjetos.aluno.selectlistAccess("NIVEL2");
                 tb_video_recordings video = WISEObjetos.video.detail(id);
-                model.listTurma = WISEObjetos.aluno.turmaListNivalwise(video.ACCESS_LEVEL ?? 0);
+                model.listTurma = WISEObjetos.aluno.turmaListNivelwise(video.ACCESS_LEVEL ?? 0);
                 model.video = new addVideoModel
                 {
                     id = video.ID_VIDEO_RECORDING ?? 0,
@@ -181,9 +181,9 @@ namespace fentera.portal.web.Controllers
                     if (uploadedFile.ContentLength > 0)
                     {
                         processStatus = "0";
-                        Stream filestrem = uploadedFile.InputStream;
+                        Stream filestream = uploadedFile.InputStream;
                         fileName = Path.GetFileName(uploadedFile.FileName);
-                        await AsyncUploadFile(s3DirectoryName, fileName, filestrem);
+                        await AsyncUploadFile(s3DirectoryName, fileName, filestream);
                         thumbnailFilename = System.IO.Path.GetFileNameWithoutExtension(uploadedFile.FileName) + ".png";
                         await AWSSDK.UploadFileAsync(s3DirectoryName, thumbnailFilename, thumbnail);
 
