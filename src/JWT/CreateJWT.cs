@@ -41,7 +41,7 @@ namespace fentera.JWT
 
             // Encoding.Default depends on the machine's code page, so non-ASCII key characters can
             // give different key bytes on another server.
-            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
+            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), SecurityAlgorithms.HmacSha256Signature);
             // issuedAt is passed as null, so the token carries nbf and exp but no iat claim.
             var token = tokenHandler.CreateJwtSecurityToken(
                 issuer: "FenteRa",
@@ -80,7 +80,7 @@ namespace fentera.JWT
 
             // Uses the same algorithm and encoding as the access token; only the key source
             // differs.
-            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256");
+            var signingCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.Default.GetBytes(secretKey)), SecurityAlgorithms.HmacSha256Signature);
             var token = tokenHandler.CreateJwtSecurityToken(
                 issuer: "FenteRa",
                 audience: "FenteRa",

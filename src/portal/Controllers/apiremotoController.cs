@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
@@ -53,7 +54,7 @@ namespace fentera.portal.Controllers
                    ID_ERROR = 1,
                    DS_ERROR = filterContext.Exception.Message.Replace("<<MSG>>","")
             };
-            Response.StatusCode = 206;
+            Response.StatusCode = (int)HttpStatusCode.PartialContent;
             filterContext.Result = Json(api, JsonRequestBehavior.AllowGet);
             filterContext.ExceptionHandled = true;
         }
