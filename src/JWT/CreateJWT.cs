@@ -21,7 +21,7 @@ namespace fentera.JWT
         /// </summary>
         public static string CreateAccessToken(string userId, string userType)
         {
-            var issuedAt = DateTime.UtcNow;
+            var notBefore = DateTime.UtcNow;
             var expires = DateTime.UtcNow.AddMonths(1);
 
 
@@ -47,7 +47,7 @@ namespace fentera.JWT
                 issuer: "FenteRa",
                 audience: "FenteRa",
                 subject: claimsIdentity,
-                notBefore: issuedAt,
+                notBefore: notBefore,
                 expires: expires,
                 signingCredentials: signingCredentials,
                 issuedAt: null
@@ -65,7 +65,7 @@ namespace fentera.JWT
         public static string CreateRefreshToken(string userId, string secretKey)
         {
 
-            var issuedAt = DateTime.UtcNow;
+            var notBefore = DateTime.UtcNow;
             var expires = DateTime.UtcNow.AddMonths(1);
 
 
@@ -85,7 +85,7 @@ namespace fentera.JWT
                 issuer: "FenteRa",
                 audience: "FenteRa",
                 subject: claimsIdentity,
-                notBefore: issuedAt,
+                notBefore: notBefore,
                 expires: expires,
                 signingCredentials: signingCredentials,
                 issuedAt: null
